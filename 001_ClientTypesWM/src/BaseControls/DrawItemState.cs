@@ -1,0 +1,18 @@
+namespace ClientTypesWM.BaseControls
+{
+    /// <summary>
+    /// Состояние отрисовки элементов
+    /// </summary>
+    public enum DrawItemState
+    {
+        /// <summary>
+        /// Неизвестное состояние
+        /// </summary>
+        Unknown,
+
+        /// <summary>
+        /// Элемент выбран
+        /// </summary>
+        Selected
+    }
+}

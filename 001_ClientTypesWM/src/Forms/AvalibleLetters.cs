@@ -1,0 +1,31 @@
+namespace ClientTypesWM.Forms
+{
+    using System;
+
+    /// <summary>
+    /// Доступные буквы для вода
+    /// </summary>
+    [Flags]
+    public enum AvalibleLetters
+    {
+        /// <summary>
+        /// Не задано
+        /// </summary>
+        None = 0x0,
+
+        /// <summary>
+        /// Цифры
+        /// </summary>
+        Digits = 0x01,
+
+        /// <summary>
+        /// Русские буквы
+        /// </summary>
+        RuLetters = 0x02,
+
+        /// <summary>
+        /// Англ. буквы
+        /// </summary>
+        EnLetters = 0x03
+    }
+}

@@ -1,0 +1,6 @@
+namespace CommunicationsWM
+{
+    public class CommandForServer_Disconnect : CommandForServer
+    {
+    }
+}

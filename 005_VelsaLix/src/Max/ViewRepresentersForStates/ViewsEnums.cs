@@ -1,0 +1,6 @@
+using TaxiGlobalTypes.Terminals;
+using TaxiGlobalTypes.DriverTerminals;
+
+namespace Max.ViewRepresentersForStates
+{
+}

@@ -1,0 +1,18 @@
+namespace VelsaLix.Java.Packets
+{
+	public class PacketCustomSelectResult : PacketSelectAny
+	{
+		public PacketCustomSelectResult(byte[] bytes)
+			: base(bytes)
+		{
+		}
+
+		/// <summary>
+		/// Marks the packet as the custom-select result; everything else is inherited.
+		/// </summary>
+		protected override JavaPacketType GetPacketType()
+		{
+			return JavaPacketType.cCustomSelectResult;
+		}
+	}
+}
