@@ -4,13 +4,8 @@ using System.Security.Cryptography;
 
 using TaxiGlobalTypes.Terminals;
 
-using Communications.Sockets.Packets.Cryptography;
-using Communications.Sockets.Packets.Serializer;
 using VelsaLix.Terminals;
-using DataSerializer = VelsaLix.DataSerializer;
-using TaxiGlobalTypes.AddressDirectory;
 using TaxiGlobalTypes.DriverTerminals;
-using TaxiTerminalsListClient;
 using TaxiExchangeTypes.CampaignForClients;
 using TaxiExchangeTypes.Terminals;
 using GlobalTypes;

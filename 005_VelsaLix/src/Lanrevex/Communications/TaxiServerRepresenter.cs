@@ -4,23 +4,16 @@ using GlobalTypes;
 using GlobalTypesWM;
 using TaxiExchangeTypes.Terminals;
 using TaxiGlobalTypes.DriverTerminals;
-using TaxiGlobalTypes.OrdersOperationsTypes;
 using VelsaLix.Java.Packets;
-using VelsaLix.Java.Types;
 using VelsaLix.Terminals;
-using TaxiGlobalTypes.AlertTypes;
-using VelsaLix.Java.Packets.JobsOfferAnswerPacket;
 using CommunicationsWM;
 using CommunicationsWM.Sockets;
 using Communications.Sockets.Packets;
-using Lanrevex.Client;
 
-using Lanrevex.DataExchange.Packets;
-using Lanrevex.Communications.TaxiCommands;
-using Lanrevex.Communications.SessionsManagement;
+using Max.Communications.TaxiCommands;
 using Ionic.Zip;
 
-namespace Lanrevex.Communications
+namespace Max.Communications
 {
     /// <summary>
     /// This is the socket server representer for the taxi protocol. Failure, disconnect and
@@ -137,7 +130,7 @@ namespace Lanrevex.Communications
 
                 
                 // This is 0 when no strings hash has been stored yet.
-                packetLogon.LastTxtResourcesHash = Lanrevex.Resources.ResourceStorage.TryGetIntValue(TaxiGlobalTypes.DriverTerminals.TerminalResourceItemIds.TX_ID_SYSSTR_LOADED_STRINGS_HASH, 0);
+                packetLogon.LastTxtResourcesHash = Max.Resources.ResourceStorage.TryGetIntValue(TaxiGlobalTypes.DriverTerminals.TerminalResourceItemIds.TX_ID_SYSSTR_LOADED_STRINGS_HASH, 0);
 
                 base.ExecCommand(new CommandForServerSocket_SendDataSilent(packetLogon));
             }
@@ -191,7 +184,7 @@ namespace Lanrevex.Communications
                                                           packetSetStateCustomSelect.ButtonText, !packetSetStateCustomSelect.DisableSelectionInList, packetSetState.State, null, packetSetStateCustomSelect.RefreshQueryIntervalInSeconds,
                                                           packetSetStateCustomSelect.IdLeftButtonsTable, packetSetStateCustomSelect.LeftButtonsTableHash, packetSetStateCustomSelect.IdRightButtonsTable,
                                                           packetSetStateCustomSelect.RightButtonsTableHash, packetSetStateCustomSelect.IsDinamicLeftButtonsList, packetSetStateCustomSelect.IsDinamicMiddleButtonsList,
-                                                          packetSetStateCustomSelect.TagsMode == 1 && !Lanrevex.Client.SessionParams.HideAutodistribTime(), 
+                                                          packetSetStateCustomSelect.TagsMode == 1 && !Max.Client.SessionParams.HideAutodistribTime(), 
                                                           packetSetStateCustomSelect.IsSignalOnDisconnect)));
                                                     
                     break;
@@ -263,7 +256,7 @@ namespace Lanrevex.Communications
                                                       packet.ButtonText, packet.ShowCursor, packet.ShowInState, packet.ShowInSubStates, packet.RefreshQueryInterval,
                                                       packet.IdLeftButtonsTable, packet.LeftButtonsTableHash, packet.IdRightButtonsTable, packet.RightButtonsTableHash,
                                                       packet.IsDinamicLeftButtonsList, packet.IsDinamicMiddleButtonsList,
-                                        packet.TagsMode == 1 && !Lanrevex.Client.SessionParams.HideAutodistribTime(), false);
+                                        packet.TagsMode == 1 && !Max.Client.SessionParams.HideAutodistribTime(), false);
 
             // DoNotCloseOnSelect is not a constructor argument and must be set before the event is
             // raised.
@@ -279,7 +272,7 @@ namespace Lanrevex.Communications
                                                     packet.ButtonText, packet.ShowCursor, packet.ShowInState, packet.ShowInSubStates, packet.RefreshQueryInterval, 
                                                     packet.IdLeftButtonsTable, packet.LeftButtonsTableHash, packet.IdRightButtonsTable, packet.RightButtonsTableHash,
                                                     packet.IsDinamicLeftButtonsList, packet.IsDinamicMiddleButtonsList,
-                                        packet.TagsMode == 1 && !Lanrevex.Client.SessionParams.HideAutodistribTime(), false);
+                                        packet.TagsMode == 1 && !Max.Client.SessionParams.HideAutodistribTime(), false);
 
             customListViewDescriptor.DoNotCloseOnSelect = packet.DoNotCloseOnSelect;
             RaiseOnShowCustomListEvent(customListViewDescriptor);
@@ -527,11 +520,11 @@ namespace Lanrevex.Communications
                     break;
                 case JavaPacketType.sResource:
                     PacketToClient_Resource packetToClient_Resources = (PacketToClient_Resource)packet;
-                    Lanrevex.Resources.ResourceStorage.AddResources(packetToClient_Resources.Resources);
+                    Max.Resources.ResourceStorage.AddResources(packetToClient_Resources.Resources);
                     break;
                 case JavaPacketType.sTableData:
                     PacketToClient_TablesInfo packetToClient_TablesInfo = (PacketToClient_TablesInfo)packet;
-                    Lanrevex.Resources.TablesStorage.AddTablesInfo(packetToClient_TablesInfo.TablesData);
+                    Max.Resources.TablesStorage.AddTablesInfo(packetToClient_TablesInfo.TablesData);
                     break;
                 case JavaPacketType.sInputValues:
                     PacketInputValues packetInputValues = (PacketInputValues)packet;

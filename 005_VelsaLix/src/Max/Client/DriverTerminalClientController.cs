@@ -10,7 +10,6 @@ using TaxiGlobalTypes.DriverTerminals;
 using VelsaLix.Terminals;
 using TaxiExchangeTypes.Terminals;
 using Max.Resources;
-using TaxiSerialNumbers;
 using System.Windows.Forms;
 using GlobalTypes;
 using Max.Properties;
@@ -109,6 +108,53 @@ namespace Max.Client
 
 		List<StateToStateMapItem> fromStateToStateMap;
 
+		#region Constructor
+
+		/// <summary>
+		/// Subscribes to every server event that Dispose unsubscribes and builds the map of which
+		/// command moves the order from which sub-state to which.
+		/// </summary>
+		public DriverTerminalClientController(TaxiServerRepresenter server)
+			: base(server, VE.OptionsFileName)
+		{
+			TaxiServerRepresenter.OnPromptConnect += new ServerEventHandler(server_OnPromptConnect);
+			TaxiServerRepresenter.OnConnect += new ServerEventHandler(server_OnConnect);
+			TaxiServerRepresenter.OnChangeState += new OnChangeStateDelegate(ChangeState);
+			TaxiServerRepresenter.OnConnectionFailed += new EventHandler(server_OnConnectionFailed);
+			TaxiServerRepresenter.OnDisconnectFromServer += new EventHandler(server_OnDisconnectFromServer);
+			TaxiServerRepresenter.OnPing += new EventHandler(server_OnPing);
+			TaxiServerRepresenter.OnShowCustomList += new OnShowCustomListDelegate(server_OnShowCustomList);
+			TaxiServerRepresenter.OnShowCustomGrid += new OnShowCustomListDelegate(server_OnShowCustomGrid);
+			TaxiServerRepresenter.OnUpdateCurrentInfo += new OnUpdateCurrentInfoDelegate(server_OnUpdateCurrentInfo);
+			TaxiServerRepresenter.OnMessageFromServer += new OnMessageFromServerDelegate(server_OnMessageFromServer);
+			TaxiServerRepresenter.OnUpdateCustomSelectList += new OnUpdateCustomSelectListDelegate(server_OnUpdateCustomSelectList);
+			TaxiServerRepresenter.OnOrderJournalPartRecived += new OnOrderJournalPartRecivedDelegate(server_OnOrderJournalPartRecived);
+			TaxiServerRepresenter.OnStandartMessagesRecived += new StandartMessagesRecivedDelegate(server_OnStandartMessagesRecived);
+			TaxiServerRepresenter.OnUpdateFileDataRecived += new UpdateFileDataRecivedDelegate(server_OnUpdateFileDataRecived);
+			TaxiServerRepresenter.OnUpdateFileDataPartRecived += new UpdateFileDataPartRecivedDelegate(server_OnUpdateFileDataPartRecived);
+			TaxiServerRepresenter.OnNeedUpdate += new EventHandler(server_OnNeedUpdate);
+			TaxiServerRepresenter.OnChangeOnOrderSubState += new ChangeOnOrderSubStateDelegate(TaxiServerRepresenter_OnChangeOnOrderSubState);
+			TaxiServerRepresenter.OnCustomListUpdate += new CustomListUpdateDelegate(server_OnCustomListUpdate);
+			TaxiServerRepresenter.OnInitConnectionFail += new EventHandler(server_OnInitConnectionFail);
+			TaxiServerRepresenter.OnSignal += new RaiseSignalDeleagte(server_OnSignal);
+			TaxiServerRepresenter.OnAlertConfirm += new EventHandler(server_OnAlertConfirm);
+			TaxiServerRepresenter.OnShowWaitingClient += new Max.Communications.TaxiServerRepresenter.EventHandlerClientNotifiedToExit(server_OnShowWaitingClient);
+			TaxiServerRepresenter.OnInputValuesRequest += new InputValuesRequestDeleagte(server_OnInputValuesRequest);
+			TaxiServerRepresenter.OnCurrentOrderPricingChanged += new CurrentOrderPricingChangedDelegate(server_OnCurrentOrderPricingChanged);
+
+			// The order screens offer these commands as their left buttons: "Выехал" after taking
+			// the order, "Подъехал" or "С клиентом" after leaving, "С клиентом" while waiting and
+			// "Заказ завершен" with the client.
+			fromStateToStateMap = new List<StateToStateMapItem>();
+			fromStateToStateMap.Add(new StateToStateMapItem(TerminalCommandCodes.CMD_Order_HasLeft, OnOrderSubState.TookOrder, OnOrderSubState.HasLeft));
+			fromStateToStateMap.Add(new StateToStateMapItem(TerminalCommandCodes.CMD_Order_Rode, OnOrderSubState.HasLeft, OnOrderSubState.Waiting));
+			fromStateToStateMap.Add(new StateToStateMapItem(TerminalCommandCodes.CMD_Order_WithClient, OnOrderSubState.HasLeft, OnOrderSubState.WithClient));
+			fromStateToStateMap.Add(new StateToStateMapItem(TerminalCommandCodes.CMD_Order_WithClient, OnOrderSubState.Waiting, OnOrderSubState.WithClient));
+			fromStateToStateMap.Add(new StateToStateMapItem(TerminalCommandCodes.CMD_Order_Complited, OnOrderSubState.WithClient, OnOrderSubState.Complited));
+		}
+
+		#endregion
+
 		#region ManualAddedMargins
 
 		/// <summary>
@@ -184,7 +230,7 @@ namespace Max.Client
 				{
 					this.onOrderStateInfo = value;
 					this.onOrderStateInfo.WaitTimeStartCalc = this.onOrderStateInfo.IsOrderDelayed ? TerminalTimeUtils.GetCurrentTime() : this.onOrderStateInfo.ArriveTime;
-					this.OrderJournal.IdOrder = onOrderStateInfo.order_ident;
+					OrderJournal.IdOrder = onOrderStateInfo.order_ident;
 				}
 			}
 		}
@@ -219,7 +265,7 @@ namespace Max.Client
 				this.taxometerRecalcTimer.Dispose();
 				this.taxometerRecalcTimer = null;
 			}
-			this.OrderJournal.ResetJournal();
+			OrderJournal.ResetJournal();
 		}
 
 		#region GetWithClientViewType
@@ -289,7 +335,7 @@ namespace Max.Client
 				}
 				else
 				{
-					if (this.SessionParams.UseTaxometerEvenNoGPS)
+					if (SessionParams.UseTaxometerEvenNoGPS)
 					{
 						this.СurrentWithClientWindowType = WithClientViewType.Taxometer;
 					}
@@ -410,7 +456,7 @@ namespace Max.Client
 							}
 						}
 						double discountCost = 0;
-						if (OnOrderStateInfo.DiscountType == DiscountType.ByCost)
+						if (OnOrderStateInfo.DiscountType == TaxiExchangeTypes.Pricing.TypeDelta.AbsoluteValue)
 						{
 							discountCost = OnOrderStateInfo.DiscountValue;
 						}
@@ -546,39 +592,39 @@ namespace Max.Client
 		/// <param name="sendOnServer"></param>
 		private void SendCompliteInfo(bool sendOnServer)
 		{
-			if (!this.OrderJournal.IsSetCompliteInfo || !sendOnServer)
+			if (!OrderJournal.IsSetCompliteInfo || !sendOnServer)
 			{
 				if (this.Taxometer != null)
 				{
 					this.TaxometerPrice = this.Taxometer.TotalCost;
 				}
 
-				this.OrderJournal.TotalCost = this.TotalCostEx;
-				this.OrderJournal.WinTripDiscount = this.WinDiscount;
-				this.OrderJournal.WaitFreeMinutes = this.TotalWaitMinutes - this.OrderJournal.WaitMinutes;
-				this.OrderJournal.IsTaxometer = this.Taxometer != null;
-				this.OrderJournal.TaxometerCost = this.TaxometerPrice;
-				this.OrderJournal.IdleMinutes = GetIdleMinutesRounded();
-				this.OrderJournal.TimeMinutes = Convert.ToInt32(this.TimeMinutes.TotalMinutes);
+				OrderJournal.TotalCost = this.TotalCostEx;
+				OrderJournal.WinTripDiscount = this.WinDiscount;
+				OrderJournal.WaitFreeMinutes = this.TotalWaitMinutes - OrderJournal.WaitMinutes;
+				OrderJournal.IsTaxometer = this.Taxometer != null;
+				OrderJournal.TaxometerCost = this.TaxometerPrice;
+				OrderJournal.IdleMinutes = GetIdleMinutesRounded();
+				OrderJournal.TimeMinutes = Convert.ToInt32(this.TimeMinutes.TotalMinutes);
 				if (this.Taxometer != null)
 				{
-                    this.OrderJournal.TaxometerTimeSec = (this.Taxometer.CalcType != TaxiExchangeTypes.Pricing.TaxometerCalcType.InFact ?
+                    OrderJournal.TaxometerTimeSec = (this.Taxometer.CalcType != TaxiExchangeTypes.Pricing.TaxometerCalcType.InFact ?
                         Convert.ToInt32(this.Taxometer.GetFullTime() * 60) : this.Taxometer.GetFullTime() * 60);
-			        this.OrderJournal.TaxometerDistance = (this.Taxometer.CalcType != TaxiExchangeTypes.Pricing.TaxometerCalcType.InFact ?
+			        OrderJournal.TaxometerDistance = (this.Taxometer.CalcType != TaxiExchangeTypes.Pricing.TaxometerCalcType.InFact ?
                         Convert.ToInt32(this.Taxometer.GetFullDistance()) : this.Taxometer.GetFullDistance());
-                    this.OrderJournal.TaxometerIdleSec = (this.Taxometer.CalcType != TaxiExchangeTypes.Pricing.TaxometerCalcType.InFact ?
+                    OrderJournal.TaxometerIdleSec = (this.Taxometer.CalcType != TaxiExchangeTypes.Pricing.TaxometerCalcType.InFact ?
 						Convert.ToInt32(this.Taxometer.IdleEx * 60) : this.Taxometer.IdleEx * 60);
 				}
-				this.OrderJournal.СostFromServer = this.OnOrderStateInfo.Cost;
+				OrderJournal.СostFromServer = this.OnOrderStateInfo.Cost;
 				if (sendOnServer)
 				{
-					this.OrderJournal.IsSetCompliteInfo = true;
+					OrderJournal.IsSetCompliteInfo = true;
 				}
-				this.OrderJournal.Save(null);
+				OrderJournal.Save(null);
 		
 				if (sendOnServer)
 				{
-					this.OrderJournal.CheckAndSend(this);
+					OrderJournal.CheckAndSend(this);
 				}
 				else
 				{
@@ -1081,9 +1127,9 @@ namespace Max.Client
             get
             {
                 List<MarginInfoForManualAddingBase> miList = new List<MarginInfoForManualAddingBase>();
-                if (this.OrderJournal.ManualAddedMargins != null)
+                if (OrderJournal.ManualAddedMargins != null)
                 {
-                    foreach (MarginInfoForManualAddingBase miAdding in this.OrderJournal.ManualAddedMargins)
+                    foreach (MarginInfoForManualAddingBase miAdding in OrderJournal.ManualAddedMargins)
                     {
                         if (!(miAdding is MarginInfoForManualAddingExtraOrDiscount))
                         {
@@ -1104,9 +1150,9 @@ namespace Max.Client
 			get
 			{
 				List<MarginInfoForManualAddingBase> miList = new List<MarginInfoForManualAddingBase>();
-				if (this.OrderJournal.ManualAddedMargins != null)
+				if (OrderJournal.ManualAddedMargins != null)
 				{
-					foreach (MarginInfoForManualAddingBase miAdding in this.OrderJournal.ManualAddedMargins)
+					foreach (MarginInfoForManualAddingBase miAdding in OrderJournal.ManualAddedMargins)
 					{
 						if (miAdding is MarginInfoForManualAddingExtraOrDiscount && ((MarginInfoForManualAddingExtraOrDiscount)miAdding).Type == MarginTypeForManualAdding.Extra)
 						{
@@ -1127,9 +1173,9 @@ namespace Max.Client
 			get
 			{
 				List<MarginInfoForManualAddingBase> miList = new List<MarginInfoForManualAddingBase>();
-				if (this.OrderJournal.ManualAddedMargins != null)
+				if (OrderJournal.ManualAddedMargins != null)
 				{
-					foreach (MarginInfoForManualAddingBase miAdding in this.OrderJournal.ManualAddedMargins)
+					foreach (MarginInfoForManualAddingBase miAdding in OrderJournal.ManualAddedMargins)
 					{
 						if (miAdding is MarginInfoForManualAddingExtraOrDiscount && ((MarginInfoForManualAddingExtraOrDiscount)miAdding).Type == MarginTypeForManualAdding.Discount)
 						{
@@ -1384,7 +1430,7 @@ namespace Max.Client
 				double inputValue = this.TotalCost;
                 if (QueryInputValue("Укажите итоговую стоимость заказа", ref inputValue))
 				{
-					double roundedValue = RepositoryApp.RoundRules.RoundController.ExecuteRoundRule(inputValue, this.SessionParams.RoundTypePrice, Convert.ToInt32(this.SessionParams.RoundPrice));
+					double roundedValue = RepositoryApp.RoundRules.RoundController.ExecuteRoundRule(inputValue, SessionParams.RoundTypePrice, Convert.ToInt32(SessionParams.RoundPrice));
 					if (roundedValue.Equals(OnOrderStateInfo.MinimalCostFromDriver) || roundedValue > OnOrderStateInfo.MinimalCostFromDriver)
 					{
 						OrderJournal.DriverManualCost = roundedValue;
@@ -1581,7 +1627,7 @@ namespace Max.Client
 			{
 				if (commandCode != TerminalCommandCodes.CMD_IFree)
 				{
-					this.OrderJournal.CheckAndSend(this);
+					OrderJournal.CheckAndSend(this);
 				}
 			}
 
@@ -1757,7 +1803,7 @@ namespace Max.Client
 			this.onOrderStateInfo.TaxometerOptions = taxometerParams;
 			OrderJournal.IsTaxometer = onOrderStateInfo.TaxometerOptions != null;
 			OrderJournal.TaxometerCost = 0;
-			this.OrderJournal.СostFromServer = this.OnOrderStateInfo.Cost;
+			OrderJournal.СostFromServer = this.OnOrderStateInfo.Cost;
 			if (onOrderStateInfo.TaxometerOptions != null)
 			{
 				if (Taxometer != null)
@@ -1902,7 +1948,7 @@ namespace Max.Client
 					if (prevOnOrderSubState != OnOrderStateInfo.OnOrderInitialState)
 					{
 						ChangeOnOrderSubState(OnOrderStateInfo.OnOrderInitialState, !IsConnectedToServer);
-						this.OrderJournal.CheckAndSend(this);
+						OrderJournal.CheckAndSend(this);
 
 					}
 				}
@@ -2995,7 +3041,7 @@ namespace Max.Client
 
 			Options.SetValue("color_scheme", 0);
 
-			StyleProvider.Instance = TerminalColorSchemes.GetStyleProvider(Style.Sunny);
+			StyleProvider.Instance = TerminalColorSchemes.GetStyleProvider(Style.Default);
 			Options.SetValue("gps_comm_port", "");
 			Options.SaveOptions();
 
@@ -4114,7 +4160,7 @@ namespace Max.Client
 
 					if (searchAreaByGPSStep == 0)
 					{
-						if (this.GPSState != GPSDeviceState.Receiving)
+						if (this.GPSState != GPSDeviceState.Active)
 						{
 							this.RaiseNextStepSearchAreaByGps("Запускаем GPS...");
 							StartGps();
@@ -4175,7 +4221,7 @@ namespace Max.Client
 		{
 			base.Monitor();
 			Max.Controls.TerminalContainerForm.ConnectionImage.Image = IsConnectedToServer ? Max.Properties.Resources.Connection : Max.Properties.Resources.NoConnection;
-			Max.Controls.TerminalContainerForm.GPSImage.Image = this.GPSState == GPSDeviceState.Unknown ? Max.Properties.Resources.NoSattelites : (this.GPSState == GPSDeviceState.Receiving ? Max.Properties.Resources.GpsTurnedOn : Max.Properties.Resources.Sattelites);
+			Max.Controls.TerminalContainerForm.GPSImage.Image = this.GPSState == GPSDeviceState.Unknown ? Max.Properties.Resources.NoSattelites : (this.GPSState == GPSDeviceState.Active ? Max.Properties.Resources.GpsTurnedOn : Max.Properties.Resources.Sattelites);
 			ThreadPool.QueueUserWorkItem(TestConnection);
 			ThreadPool.QueueUserWorkItem(TestGPS);
 			ThreadPool.QueueUserWorkItem(TestOrderJournal);
@@ -4277,7 +4323,7 @@ namespace Max.Client
 					if (lastGpsState != GPSEnvironment.IsActiveGPS)
 					{
 						lastGpsState = GPSEnvironment.IsActiveGPS;
-						RaiseSignal(lastGpsState ? SignalForTerminal.GPSOn : SignalForTerminal.GPSOff);
+						RaiseSignal(lastGpsState ? SignalForTerminal.GPS_RESTORE : SignalForTerminal.GPS_LOST);
 					}
 				}
 				catch (Exception ex)
@@ -4342,7 +4388,7 @@ namespace Max.Client
 							if (LastPingTimestamp != DateTime.MinValue)
 							{
 								object objCheckInterval;
-								if (this.SessionParams.OptionsFromServer.TryGetValue(TerminalOptionsFromServer.PingCheckInterval, out objCheckInterval))
+								if (SessionParams.OptionsFromServer.TryGetValue(TerminalOptionsFromServer.PingCheckInterval, out objCheckInterval))
 								{
 									if (objCheckInterval is int)
 									{
@@ -4377,7 +4423,7 @@ namespace Max.Client
 					if (lastConnectionState != IsConnectedToServer)
 					{
 						lastConnectionState = IsConnectedToServer;
-						RaiseSignal(lastConnectionState ? SignalForTerminal.ConnectionOn : SignalForTerminal.ConnectionOff);
+						RaiseSignal(lastConnectionState ? SignalForTerminal.CONNECTION_RESTORE : SignalForTerminal.CONNECTION_LOST);
 
 						if (lastConnectionState)
 						{

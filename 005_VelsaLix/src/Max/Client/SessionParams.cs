@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using VelsaLix.Terminals;
-using ClientTypesWM.Resources;
-using ClientTypesWM.Constants.Resources;
 using TaxiGlobalTypes.Terminals;
 using VelsaLix;
 using GlobalTypesWM;

@@ -5,10 +5,7 @@ using CommunicationsWM;
 using GlobalTypes;
 using GlobalTypesWM;
 using Max.Communications;
-using Max.Controller;
 using Max.ViewRepresentersForStates;
-using Max.Views;
-using Max.Views.States;
 using VelsaLix.Terminals;
 
 namespace Max.Client

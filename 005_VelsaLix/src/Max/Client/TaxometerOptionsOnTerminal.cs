@@ -2,7 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 
 using VelsaLix.Terminals;
-using VelsaLix.Local;
 
 namespace Max.Client
 {
@@ -135,7 +134,7 @@ namespace Max.Client
                     { 
                         return timeEx - (timeEx - ForEachMinute * (int)(timeEx / ForEachMinute)) + ForEachMinute + IncludedIntervalMinutes;
                     }
-                    else if (CalcType == TaxiExchangeTypes.Pricing.TaxometerCalcType.IgnoreNextPeriod && !GlobalTypes.MathUtils.IsZero(timeEx - ForEachMinute * (int)(timeEx / ForEachMinute)))
+                    else if (CalcType == TaxiExchangeTypes.Pricing.TaxometerCalcType.ConsiderLastPeriod && !GlobalTypes.MathUtils.IsZero(timeEx - ForEachMinute * (int)(timeEx / ForEachMinute)))
                     {
                         return timeEx - (timeEx - ForEachMinute * (int)(timeEx / ForEachMinute)) + IncludedIntervalMinutes;
                     }
@@ -204,7 +203,7 @@ namespace Max.Client
                     {
                         return distanceEx - (distanceEx - ForEachKm * (int)(distanceEx / ForEachKm)) + ForEachKm + IncludedIntervalKm;
                     }
-                    else if (CalcType == TaxiExchangeTypes.Pricing.TaxometerCalcType.IgnoreNextPeriod && !GlobalTypes.MathUtils.IsZero(distanceEx - ForEachKm * (int)(distanceEx / ForEachKm)))
+                    else if (CalcType == TaxiExchangeTypes.Pricing.TaxometerCalcType.ConsiderLastPeriod && !GlobalTypes.MathUtils.IsZero(distanceEx - ForEachKm * (int)(distanceEx / ForEachKm)))
                     {
                         return distanceEx - (distanceEx - ForEachKm * (int)(distanceEx / ForEachKm)) + IncludedIntervalKm;
                     }
@@ -272,7 +271,7 @@ namespace Max.Client
                 {
                     return Idle - (Idle - IdleForEachMinute * (int)(Idle / IdleForEachMinute)) + IdleForEachMinute;
                 }
-                else if (CalcType == TaxiExchangeTypes.Pricing.TaxometerCalcType.IgnoreNextPeriod && !GlobalTypes.MathUtils.IsZero(Idle - IdleForEachMinute * (int)(Idle / IdleForEachMinute)))
+                else if (CalcType == TaxiExchangeTypes.Pricing.TaxometerCalcType.ConsiderLastPeriod && !GlobalTypes.MathUtils.IsZero(Idle - IdleForEachMinute * (int)(Idle / IdleForEachMinute)))
                 {
                     return Idle - (Idle - IdleForEachMinute * (int)(Idle / IdleForEachMinute));
                 }
@@ -357,7 +356,7 @@ namespace Max.Client
             {
                 DateTime currentTime = GlobalTypesWM.TerminalTimeUtils.GetCurrentTime();
 
-                if (CalculateMode == TaxiExchangeTypes.Pricing.TaxometerCalculateMode.Mix)
+                if (CalculateMode == TaxiExchangeTypes.Pricing.TaxometerCalculateMode.Mixed)
                 {
                     // No switching during the first StartCalculateDistanceAfterTimeSec seconds
                     // after Init.
@@ -581,7 +580,7 @@ namespace Max.Client
                 {
                     time = time - (time - ForEachMinute * (int)(time / ForEachMinute)) + ForEachMinute;
                 }
-                else if ((CalcType == TaxiExchangeTypes.Pricing.TaxometerCalcType.IgnoreNextPeriod) && !GlobalTypes.MathUtils.IsZero(time - ForEachMinute * (int)(time / ForEachMinute)))
+                else if ((CalcType == TaxiExchangeTypes.Pricing.TaxometerCalcType.ConsiderLastPeriod) && !GlobalTypes.MathUtils.IsZero(time - ForEachMinute * (int)(time / ForEachMinute)))
                 {
                     time -= time - ForEachMinute * (int)(time / ForEachMinute);
                 }
@@ -601,7 +600,7 @@ namespace Max.Client
                 {
                     distance = distance - (distance - ForEachKm * (int)(distance / ForEachKm)) + ForEachKm;
                 }
-                else if ((CalcType == TaxiExchangeTypes.Pricing.TaxometerCalcType.IgnoreNextPeriod) && !GlobalTypes.MathUtils.IsZero(distance - ForEachKm * (int)(distance / ForEachKm)))
+                else if ((CalcType == TaxiExchangeTypes.Pricing.TaxometerCalcType.ConsiderLastPeriod) && !GlobalTypes.MathUtils.IsZero(distance - ForEachKm * (int)(distance / ForEachKm)))
                 {
                     distance -= distance - ForEachKm * (int)(distance / ForEachKm);
                 }
@@ -657,7 +656,7 @@ namespace Max.Client
             {
                 lastUpdatedLocationTimestamp = lastRecalcTimestamp = GlobalTypesWM.TerminalTimeUtils.GetCurrentTime();
                 currentIntervalType = TaxometerIntervalType.Distance;
-                if (CalculateMode == TaxiExchangeTypes.Pricing.TaxometerCalculateMode.Mix
+                if (CalculateMode == TaxiExchangeTypes.Pricing.TaxometerCalculateMode.Mixed
                     || CalculateMode == TaxiExchangeTypes.Pricing.TaxometerCalculateMode.ByKM)
                 {
                     startMixCalculationTimestamp = GlobalTypesWM.TerminalTimeUtils.GetCurrentTime();

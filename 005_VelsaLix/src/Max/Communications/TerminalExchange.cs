@@ -6,19 +6,12 @@ using System.Security.Cryptography;
 using TaxiGlobalTypes.Terminals;
 using TaxiGlobalTypes.DriverTerminals;
 
-using Communications.Sockets.Packets.Cryptography;
-using Communications.Sockets.Packets.Serializer;
 
 using VelsaLix.Terminals;
 using TaxiExchangeTypes;
 using TaxiExchangeTypes.Terminals;
 
-using GeoInfo = TaxiGlobalTypes.AddressDirectory.GeoInfo;
-using GpsTraking.DataStrucktures;
 using GlobalTypes;
-using DataSerializer = VelsaLix.DataSerializer;
-using TaxiGlobalTypes.AddressDirectory;
-using TaxiTerminalsListClient;
 using TaxiExchangeTypes.CampaignForClients;
 
 namespace Max.Communications

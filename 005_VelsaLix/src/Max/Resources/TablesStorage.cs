@@ -79,7 +79,7 @@ namespace Max.Resources
                             continue;
                         }
 
-                        Diagnostics.l.Logger.Write(string.Format("Строка данного формата не обрабатывается: {0}", str));
+                        GlobalTypesWM.Diagnostics.l.Logger.Write(string.Format("Строка данного формата не обрабатывается: {0}", str));
                     }
                 }
                 catch (Exception ex)

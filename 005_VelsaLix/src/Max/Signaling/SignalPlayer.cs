@@ -78,7 +78,7 @@ namespace Max.Signaling
             try
             {
 
-                if (signal == SignalForTerminal.notSet)
+                if (signal == SignalForTerminal.None)
                 {
                     return;
                 }

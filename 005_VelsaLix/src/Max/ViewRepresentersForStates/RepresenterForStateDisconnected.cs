@@ -121,7 +121,7 @@ namespace Max.ViewRepresentersForStates
         void gpsView_OnTurnOnOffGPS(object sender, EventArgs e)
         {
             GPSWM.GPSEnvironment.LightCheckGPS();
-            if ( this.DriverTerminalClientController.GPSState == GPSWM.Devices.GPSDeviceState.Stopped){
+            if ( this.DriverTerminalClientController.GPSState == GPSWM.Devices.GPSDeviceState.Unknown){
                 this.DriverTerminalClientController.StartGps();
             }else{
                 this.DriverTerminalClientController.StopGps();

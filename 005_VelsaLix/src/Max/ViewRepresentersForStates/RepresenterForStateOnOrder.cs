@@ -567,7 +567,7 @@ namespace Max.ViewRepresentersForStates
                         // A Fixed discount is shown in roubles; any other DiscountType is shown as
                         // a percent.
                         viewOrderPricing.AddTextLine(string.Format("\nСкидка: {0}{1} ({2})\n\n", DriverTerminalClientController.OnOrderStateInfo.DiscountValue,
-                            DriverTerminalClientController.OnOrderStateInfo.DiscountType == DiscountType.Fixed ? "руб" : "%",
+                            DriverTerminalClientController.OnOrderStateInfo.DiscountType == TaxiExchangeTypes.Pricing.TypeDelta.AbsoluteValue ? "руб" : "%",
                             DriverTerminalClientController.OnOrderStateInfo.DiscountDescription));
                     }
                 }

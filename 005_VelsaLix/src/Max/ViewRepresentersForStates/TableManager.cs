@@ -3,8 +3,6 @@ using VelsaLix;
 using VelsaLix.Terminals;
 
 using System.Runtime.Serialization.Formatters.Binary;
-using ServiceUtils;
-using TaxiTerminalsListClient;
 using Max.Communications;
 using System.Windows.Forms;
 

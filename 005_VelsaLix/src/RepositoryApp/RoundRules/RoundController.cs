@@ -1,5 +1,4 @@
 using System;
-using TaxiUtils;
 
 namespace RepositoryApp.RoundRules
 {

@@ -1,5 +1,4 @@
 using System;
-using TaxiGlobalTypes.AddressDirectory;
 using System.Xml.Serialization;
 
 namespace TaxiExchangeTypes.Pricing

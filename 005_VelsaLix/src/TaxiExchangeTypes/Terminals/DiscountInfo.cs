@@ -27,7 +27,7 @@ namespace TaxiExchangeTypes.Terminals
         {
             // Absolute adds DeltaValue. Otherwise DeltaValue multiplies the base. With a base of
             // 200, Absolute −30 gives 170, and a factor of −0.1 gives 180.
-            return baseValue + (TypeDelta == TypeDelta.Absolute ? DeltaValue : baseValue * DeltaValue);
+            return baseValue + (TypeDelta == TypeDelta.AbsoluteValue ? DeltaValue : baseValue * DeltaValue);
         }
         public override string ToString()
         {

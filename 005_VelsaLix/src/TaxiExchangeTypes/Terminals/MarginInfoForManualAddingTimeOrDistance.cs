@@ -1,5 +1,4 @@
 using System;
-using TaxiUtils;
 using GlobalTypes;
 using TaxiGlobalTypes.Terminals;
 

@@ -202,7 +202,7 @@ namespace TaxiExchangeTypes.Terminals
             }
         }
 
-        private OnOrderSubState onOrderInitialState = null;
+        private OnOrderSubState onOrderInitialState = OnOrderSubState.Unknown;
         /// <summary>
         /// Состояние, в котором находился заказ на начало показа (ext35)
         /// </summary>

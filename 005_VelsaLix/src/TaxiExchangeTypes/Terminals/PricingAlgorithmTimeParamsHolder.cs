@@ -1,5 +1,5 @@
 using System;
-using RepositoryApp;
+using RoundRules = RepositoryApp.RoundRules;
 
 namespace TaxiExchangeTypes.Terminals
 {

@@ -1,19 +1,11 @@
 using System;
 using TaxiGlobalTypes.DriverTerminals;
-using TaxiGlobalTypes.Orders;
 using TaxiGlobalTypes.Terminals;
 using System.Xml.Serialization;
-using TaxiGlobalTypes.AddressDirectory;
 using GlobalTypes;
-using TaxiExchangeTypes.TaxometerOptions;
 using TaxiExchangeTypes.Terminals;
-using TaxiExchangeTypes.AddressDirectory;
-using TaxiExchangeTypes.DriverTerminals;
-using VelsaLix.Resources;
-using TaxiExchangeTypes.AddressDirectory.Streets;
 using VelsaLix.Terminals;
 using TaxiExchangeTypes.Pricing;
-using TaxiExchangeTypes.Terminals.PhoneCalls;
 using TaxiExchangeTypes;
 
 namespace TaxiExchangeTypes.Terminals

@@ -1,4 +1,3 @@
-using TaxiGlobalTypes.Orders;
 
 namespace TaxiGlobalTypes.Terminals {
   /// <summary>
@@ -15,7 +14,7 @@ namespace TaxiGlobalTypes.Terminals {
     /// First of fifty select codes, 101 to 150. The upper bound is this value + 49, inclusive.
     /// </summary>
     public const int SPECIAL_COMMAND_SELECT___OFF_SET_EX = 101;
-    public static bool IsSelectCommand(TerminalCommandCodes commandCode) {
+    public static bool IsSelectCommand(this TerminalCommandCodes commandCode) {
       switch (commandCode) {
         case TerminalCommandCodes.SPECIAL_COMMAND_SELECT:
         case TerminalCommandCodes.SPECIAL_COMMAND_SELECT_1:
@@ -314,7 +313,7 @@ namespace TaxiGlobalTypes.Terminals {
     /// Never throws NotSupportedException. A code without a label comes back as its integer value,
     /// e.g. code 200 gives "200".
     /// </summary>
-    public static string ToStringWM(TerminalCommandCodes value) {
+    public static string ToStringWM(this TerminalCommandCodes value) {
       try {
         return ToString(value);
       } catch (System.NotSupportedException) {

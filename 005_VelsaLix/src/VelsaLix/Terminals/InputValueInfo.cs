@@ -1,7 +1,6 @@
 using System;
 
 using GlobalTypes;
-using TaxiExchangeTypes.BaseData;
 
 namespace VelsaLix.Terminals
 {
@@ -15,7 +14,7 @@ namespace VelsaLix.Terminals
             (int resultValueCode, InputValueType inputValueType, string valueCaption, object defaultValue)
             : base(resultValueCode, inputValueType, valueCaption, defaultValue)
         {
-            TestParams.ArgTrue(new bool[] { inputValueType == InputValueType.Decimal || inputValueType == InputValueType.Integer || inputValueType == InputValueType.Delimiter || inputValueType == InputValueType.Group });
+            TestParams.ArgTrue(new bool[] { inputValueType == InputValueType.Decimal || inputValueType == InputValueType.Numeric || inputValueType == InputValueType.Delimiter || inputValueType == InputValueType.Group });
         }
     }
 

@@ -1,6 +1,5 @@
 using Communications.Sockets.Packets;
 using VelsaLix.Java.Packets;
-using TaxiUtils;
 
 namespace VelsaLix.Terminals
 {

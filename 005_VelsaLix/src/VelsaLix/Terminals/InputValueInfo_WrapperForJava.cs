@@ -113,7 +113,7 @@ namespace VelsaLix.Terminals
 				defaultValue = PacketUtils.getDouble(data, offset);
 				offset += 8;
 			}
-			else if (itemType == InputValueType.Integer)
+			else if (itemType == InputValueType.Numeric)
 			{
 				defaultValue = PacketUtils.getDWord(data, offset);
 				offset += 4;

@@ -1,5 +1,4 @@
 using System;
-using TaxiGlobalTypes.Terminals.Json;
 
 namespace VelsaLix.Terminals
 {

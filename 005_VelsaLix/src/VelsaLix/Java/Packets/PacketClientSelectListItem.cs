@@ -4,7 +4,6 @@ namespace VelsaLix.Java.Packets
     using System.Collections.Generic;
     using TaxiGlobalTypes.Terminals;
     using Communications.Sockets.Packets;
-    using TaxiClientTypes;
 
     
     //48	Сообщение от клиента о том, что пользователь выбрал пункт в списке. В подпакете передаётся id списка, а также то, какую кнопку выбрал пользователь

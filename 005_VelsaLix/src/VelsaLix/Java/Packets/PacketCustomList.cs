@@ -51,6 +51,10 @@ namespace VelsaLix.Java.Packets
 		const short SUB_PACKET_LIST_ID_EXTRA = 24;
 		const short SUB_PACKET_LIST_ITEM_EXTRA = 25;
 
+		// Sub-packet header (type word, length word) and the length word of an LV string.
+		const int HEADER_LENGTH = PacketContent.LENGTH_SUB_PACKET_TYPE + PacketContent.LENGTH_LENGTH;
+		const int SUBPACKET_HEADER_LENGTH = PacketContent.LENGTH_STRING;
+
 		enum ExtraListItemInfo
 		{
 			GeoPoint = 1,
@@ -262,7 +266,7 @@ namespace VelsaLix.Java.Packets
 				}
 
 				// BaseButton_NoFunction means no middle button, and nothing is sent.
-				if (MiddleButton != TerminalCommandCodes.BaseButton_NoFunction)
+				if (MiddleButton != TerminalCommandCodes.Unknown)
 				{
 					packets.Add(PacketUtils.CreateSubPacketByte(SUB_PACKET_MIDDLE_BUTTON, (byte)MiddleButton));
 				}

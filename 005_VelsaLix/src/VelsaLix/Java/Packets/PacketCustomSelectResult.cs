@@ -7,6 +7,11 @@ namespace VelsaLix.Java.Packets
 		{
 		}
 
+		public PacketCustomSelectResult(string selectedItemId)
+			: base(new System.Collections.Generic.List<string> { selectedItemId })
+		{
+		}
+
 		/// <summary>
 		/// Marks the packet as the custom-select result; everything else is inherited.
 		/// </summary>

@@ -6,7 +6,6 @@ using TaxiGlobalTypes.Terminals;
 using TaxiGlobalTypes.DriverTerminals;
 using VelsaLix.Terminals;
 using Communications.Sockets.Packets;
-using TaxiUtils;
 
 namespace VelsaLix.Java.Packets
 {

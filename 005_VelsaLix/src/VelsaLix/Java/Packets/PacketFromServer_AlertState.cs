@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Communications.Sockets.Packets;
-using TaxiUtils;
 
 namespace VelsaLix.Java.Packets
 {

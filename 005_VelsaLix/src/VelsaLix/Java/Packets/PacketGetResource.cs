@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using VelsaLix.Terminals;
 using Communications.Sockets.Packets;
-using TaxiUtils;
 
 namespace VelsaLix.Java.Packets
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Communications.Sockets.Packets;
 using VelsaLix.Java;
-using TaxiUtils;
 
 namespace VelsaLix.Java.Packets
 {

@@ -135,9 +135,9 @@ namespace VelsaLix.Java.Packets
 				{
 					result.Add(PacketUtils.CreateSubPacketStr(SUB_PACKET_ID_ORDER_EX, OrderIdent));
 				}
-				// The type is always sent as TERMINAL_GENERIC, whatever the TerminalType property
+				// The type is always sent as Unknown, whatever the TerminalType property
 				// holds.
-				result.Add(PacketUtils.CreateSubPacketByte(SUB_PACKET_TEMINAL_TYPE, (Byte)TerminalType.TERMINAL_GENERIC));
+				result.Add(PacketUtils.CreateSubPacketByte(SUB_PACKET_TEMINAL_TYPE, (Byte)TaxiGlobalTypes.DriverTerminals.TerminalType.Unknown));
 				if (!string.IsNullOrEmpty(TerminalVersion))
 				{
 					result.Add(PacketUtils.CreateSubPacketStr(SUB_PACKET_TEMINAL_VER, TerminalVersion));

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using Communications.Sockets.Packets;
 using GlobalTypes;
-using RepositoryApp;
+using RoundRules = RepositoryApp.RoundRules;
 using TaxiExchangeTypes.Pricing;
 using TaxiExchangeTypes.Terminals;
 using TaxiGlobalTypes.Terminals;
-using VelsaLix.Pricing;
-using VelsaLix.Properties;
 using VelsaLix.Terminals;
 
 namespace VelsaLix.Java.Packets

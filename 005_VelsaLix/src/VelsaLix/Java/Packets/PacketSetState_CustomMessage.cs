@@ -76,7 +76,7 @@ namespace VelsaLix.Java.Packets
 					}
 				}
 				// NoCommand means there is no middle button, so nothing is sent.
-				if (MiddleButton != TerminalCommandCodes.NoCommand)
+				if (MiddleButton != TerminalCommandCodes.Unknown)
 				{
 					bytes.Add(PacketUtils.CreateSubPacketByte(SUB_PACKET_MIDDLE_BUTTON, (byte)MiddleButton));
 				}

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using TaxiGlobalTypes.Enums;
 using Communications.Sockets.Packets;
 
 using VelsaLix.Terminals;
@@ -216,7 +215,7 @@ namespace VelsaLix.Java.Packets
                     }
                 }                
                 // None is the default and is not sent.
-                if (MiddleButton != TerminalCommandCodes.None)
+                if (MiddleButton != TerminalCommandCodes.Unknown)
                 {
                     bytes.Add(PacketUtils.CreateSubPacketByte(SUB_PACKET_MIDDLE_BUTTON, (byte)MiddleButton));
                 }

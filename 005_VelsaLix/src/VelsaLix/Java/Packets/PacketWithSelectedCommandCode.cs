@@ -44,7 +44,7 @@ namespace VelsaLix.Java.Packets {
         /// message says the chosen menu item code did not arrive.
         /// </summary>
         protected override void ParsingComplited() {
-            if (this.CommandCode == TerminalCommandCodes.none)
+            if (this.CommandCode == TerminalCommandCodes.Unknown)
                 throw new Exception("В полученном с клиента пакете не пришёл код выбранного пункта меню!");
         }
 

@@ -4,7 +4,6 @@ using TaxiGlobalTypes.DriverTerminals;
 using GlobalTypes;
 using Communications.Sockets.Packets;
 using Communications.Sockets;
-using Communications.Interfaces;
 
 namespace VelsaLix.Java.Packets
 {

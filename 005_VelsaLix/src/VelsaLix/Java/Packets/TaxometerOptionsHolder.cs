@@ -26,9 +26,9 @@ namespace VelsaLix.Java.Packets
         {
             data.Add(PacketUtils.CreateSubPacketInt32(4105, taxometerOptions.PriceMinimal));
             data.Add(PacketUtils.CreateSubPacketInt32(4109, taxometerOptions.FirstFreeMinutes));
-            // BY_ALL_TIME is never sent. The reader leaves CalculateMode untouched when this code
-            // is absent, so the receiving object must already hold BY_ALL_TIME by default.
-            if (taxometerOptions.CalculateMode != TaxometerCalculateMode.BY_ALL_TIME)
+            // Mixed is never sent. The reader leaves CalculateMode untouched when this code
+            // is absent, so the receiving object must already hold Mixed by default.
+            if (taxometerOptions.CalculateMode != TaxometerCalculateMode.Mixed)
             {
                 // The byte cast keeps only the low 8 bits, so enum values above 255 would arrive
                 // changed. The same holds for every (byte) cast below.
