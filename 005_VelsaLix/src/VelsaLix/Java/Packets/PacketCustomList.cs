@@ -265,7 +265,7 @@ namespace VelsaLix.Java.Packets
 					packets.Add(GetSubStatesSubPacket());
 				}
 
-				// BaseButton_NoFunction means no middle button, and nothing is sent.
+				// Unknown means no middle button, and nothing is sent.
 				if (MiddleButton != TerminalCommandCodes.Unknown)
 				{
 					packets.Add(PacketUtils.CreateSubPacketByte(SUB_PACKET_MIDDLE_BUTTON, (byte)MiddleButton));

@@ -75,7 +75,7 @@ namespace VelsaLix.Java.Packets
 						bytes.Add(GetButtonTextSubPacket(pair.Key, pair.Value));
 					}
 				}
-				// NoCommand means there is no middle button, so nothing is sent.
+				// Unknown means there is no middle button, so nothing is sent.
 				if (MiddleButton != TerminalCommandCodes.Unknown)
 				{
 					bytes.Add(PacketUtils.CreateSubPacketByte(SUB_PACKET_MIDDLE_BUTTON, (byte)MiddleButton));

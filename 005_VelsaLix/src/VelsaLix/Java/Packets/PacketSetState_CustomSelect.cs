@@ -214,7 +214,7 @@ namespace VelsaLix.Java.Packets
                         TerminalCounterItemInfoHolder.GetIndicatorSubPacket(indicator, SUB_PACKET_INDICATORS, bytes);
                     }
                 }                
-                // None is the default and is not sent.
+                // Unknown is the default and is not sent.
                 if (MiddleButton != TerminalCommandCodes.Unknown)
                 {
                     bytes.Add(PacketUtils.CreateSubPacketByte(SUB_PACKET_MIDDLE_BUTTON, (byte)MiddleButton));

@@ -40,7 +40,7 @@ namespace VelsaLix.Java.Packets {
         }
 
         /// <summary>
-        /// Runs after all sub-packets are read. It throws when the command code is none. The
+        /// Runs after all sub-packets are read. It throws when the command code is Unknown. The
         /// message says the chosen menu item code did not arrive.
         /// </summary>
         protected override void ParsingComplited() {
