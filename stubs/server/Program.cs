@@ -24,7 +24,15 @@
 //   --messages=A|B|C     the standard messages list sent on request (61 -> 62); default empty
 //   --update=FILE.zip    the file sent on an update request (77 -> 78, 79...)
 //   --script=FILE        command lines run once, after the first logon is confirmed
-// Commands (stdin or script; `help` lists them with their syntax): see Commands.cs.
+// Commands, one a line on stdin or in the script (`help` prints the full syntax, Commands.cs):
+//   state Connected|Disconnected|CustomSelect|CustomMessage|Indicators|OnOrder ...   (32)
+//     e.g. state CustomSelect "Title" "1|First" "2|Second" -left=6,8 -text=6|Take
+//          state OnOrder -id=o:7 -sub=1 -desc="Lenina 1" -cost=250
+//   substate ID N (73)   message "text" (6)   info "text" (66)   update add|KEY|Text (60)
+//   list / grid "Caption" items (64 / 20)   input "Caption" num|1|Count ... (19)   pricing ... (13)
+//   resource (15)   table (17)   time MS (3)   notified (51)   needupdate (75)   alert on|off (25)
+//   ping   close   sleep SEC   wait TYPE [SEC]   help   quit
+// Options are -name=value; parts inside one word are separated by '|'; quote words with spaces.
 //
 // Log: every frame on stdout, "<-" from the terminal and "->" to it, type by name and each
 // sub-packet as [id]=value.
@@ -214,8 +222,8 @@ namespace DispatchServer
         {
             lock (sendLock)
             {
-                stream.Write(data, 0, data.Length);
                 Program.Log("-> {0}", Wire.Describe(data));
+                stream.Write(data, 0, data.Length);
             }
         }
 
