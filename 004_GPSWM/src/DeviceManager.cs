@@ -9,9 +9,6 @@ using GPSWM.Devices;
 
 namespace GPSWM
 {
-    public delegate void OnRecivedGPSDataDelegate(GPSPacket gpsPacket);
-    public delegate void OnDeviceDelegate(Device device);
-
     /// <summary>
     /// Owns one current device and a background thread that reads it. RMC locations from the
     /// factory go to GPSEnvironment.

@@ -159,9 +159,14 @@ namespace GlobalTypes
 		/// Реализация метода перечисления по шаблону
 		/// </summary>
 		/// <returns>Перечислитель</returns>
-		public IEnumerator GetEnumerator()
+		public IdStringEnumerator GetEnumerator()
 		{
 			return new IdStringEnumerator(collection);
+		}
+
+		IEnumerator IEnumerable.GetEnumerator()
+		{
+			return GetEnumerator();
 		}
 
 		#endregion

@@ -39,7 +39,7 @@ namespace GlobalTypesWM
 		{
 			// CodeBase of the executing assembly, so this is the folder holding this library's
 			// assembly.
-			string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string path = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
 			// Adds a trailing separator so callers such as DataPath can append names directly; an
 			// empty path is returned without one.
 			if (!string.IsNullOrEmpty(path) && path[path.Length - 1] != Path.DirectorySeparatorChar)

@@ -165,7 +165,7 @@ namespace CommunicationsWM.Sockets
                 connectionStarted.WaitOne();
                 CloseHandle(connectionStarted.Handle);
             }
-            catch (MissingMethodException ex)
+            catch (Exception ex) when (ex is MissingMethodException || ex is TypeLoadException)
             {
                 ExceptionUtils.Process("Недоступна система инициализации подключения к сети", ex);
             }
@@ -623,7 +623,7 @@ namespace CommunicationsWM.Sockets
                     {
                         return Setup("http://www.connection-check.example");
                     }
-                    catch (MissingMethodException)
+                    catch (Exception ex) when (ex is MissingMethodException || ex is TypeLoadException)
                     {
                         return true;
                     }
@@ -633,7 +633,7 @@ namespace CommunicationsWM.Sockets
                     return Setup("http://www.connection-check.example");
                 }
             }
-            catch (MissingMethodException ex)
+            catch (Exception ex) when (ex is MissingMethodException || ex is TypeLoadException)
             {
                 ExceptionUtils.Process("Ошибка при инициализации подключения к сети.", ex);
                 return true;

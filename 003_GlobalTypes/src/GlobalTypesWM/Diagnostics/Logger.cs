@@ -28,7 +28,7 @@ namespace GlobalTypesWM.Diagnostics
     /// <summary>
     /// Общее описание писателя лога
     /// </summary>
-    public abstract class Logger
+    public abstract class LoggerBase
     {
         public static LogMessageAddedEventArgs CreateArgs(string head, string msg)
         {

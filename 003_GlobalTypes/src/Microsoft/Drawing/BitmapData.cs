@@ -175,4 +175,21 @@ namespace Microsoft.Drawing
         public byte AlphaFormat;
     };
  
+    /// <summary>
+    /// Image description filled by IImage.GetImageInfo
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct ImageInfo
+    {
+    }
+
+    /// <summary>
+    /// The Imaging Component's factory, created by ImagingFactory.GetImaging
+    /// </summary>
+    [ComVisible(true), InterfaceType(ComInterfaceType.InterfaceIsIUnknown),
+    Guid("327ABDA7-072B-11D3-9D7B-0000F81EF32E")]
+    [ComImport]
+    public interface IImagingFactory
+    {
+    }
 }
