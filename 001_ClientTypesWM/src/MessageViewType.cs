@@ -23,6 +23,36 @@ namespace ClientTypesWM
         /// <summary>
         /// Соощение без кнопок
         /// </summary>
-        None
+        None,
+
+        /// <summary>
+        /// Информационное сообщение
+        /// </summary>
+        Info,
+
+        /// <summary>
+        /// Предупреждение
+        /// </summary>
+        Warning,
+
+        /// <summary>
+        /// Сообщение об ошибке
+        /// </summary>
+        Error,
+
+        /// <summary>
+        /// Сообщение о выполнении обновления
+        /// </summary>
+        Updating,
+
+        /// <summary>
+        /// Сообщение с двумя кнопками
+        /// </summary>
+        TwoButtonsMessageViewType,
+
+        /// <summary>
+        /// Сообщение на жёлтом фоне
+        /// </summary>
+        MessageYellow
     }
 }

@@ -6,7 +6,6 @@ using System.Linq;
 using GlobalTypes;
 using ClientTypesWM;
 using ClientTypesWM.UI.ColorSchemes;
-using ClientTypesWM.FormConfiguration;
 
 namespace ClientTypesWM.BaseControls
 {

@@ -11,6 +11,11 @@ namespace ClientTypesWM.BaseControls
         Unknown,
 
         /// <summary>
+        /// Обычное (невыделенное) состояние элемента
+        /// </summary>
+        Active = Unknown,
+
+        /// <summary>
         /// Элемент выбран
         /// </summary>
         Selected

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using ClientTypesWM.UI.ColorSchemes;
 using GlobalTypesWM;
-using GlobalTypesWM.Types;
 
 namespace ClientTypesWM.BaseControls
 {
@@ -113,7 +112,6 @@ namespace ClientTypesWM.BaseControls
 
 		#region event CLickItem
 
-		public delegate void ItemSelectEventHandler(OwnerDrawListItem selectedItem, DrawItemState prevState);
 		private event ItemSelectEventHandler OnSelectedItem;
 		public event ItemSelectEventHandler OnSelect
 		{
@@ -143,7 +141,6 @@ namespace ClientTypesWM.BaseControls
 
 		#region event click
 
-		public delegate void ItemEventHandler(OwnerDrawListItem selectedItem);
 		private event ItemEventHandler OnSelectionChangedl;
 		public event ItemEventHandler OnSelectionChanged
 		{

@@ -5,14 +5,6 @@ using Microsoft.Drawing;
 
 namespace ClientTypesWM.BaseControls
 {
-    public interface IImageFactory
-    {
-        /// <summary>
-        /// возвращает картинку по id
-        /// </summary>
-        System.Drawing.Bitmap GetImageById(int id);
-    }
-
     public class OwnerDrawListItem : IDisposable, IViewListElement
     {
         /// <summary>

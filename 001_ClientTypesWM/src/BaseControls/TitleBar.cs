@@ -379,7 +379,7 @@ namespace ClientTypesWM.BaseControls
 			get
 			{
 				// Example: caption 100, icon 16, two icons, landscape: 100 + (16+4)*2 + 4 = 144.
-				return totalCaptionLength + (infoImageHeight + (Constants.TerminalInfo.Display.Width > Constants.TerminalInfo.Display.Height ? infoImageHeight/4 : 3)) * InfoImagesRight.Count + (Constants.TerminalInfo.Display.Width > Constants.TerminalInfo.Display.Height ? infoImageHeight/4 : 3);
+				return totalCaptionLength + (infoImageHeight + (TerminalInfo.Display.Width > TerminalInfo.Display.Height ? infoImageHeight/4 : 3)) * InfoImagesRight.Count + (TerminalInfo.Display.Width > TerminalInfo.Display.Height ? infoImageHeight/4 : 3);
 			}
 		}
 
@@ -389,7 +389,7 @@ namespace ClientTypesWM.BaseControls
 			leftImagesOffset = Left + Width;
 			foreach (var item in InfoImagesRight)
 			{
-				leftImagesOffset -= imageHeight + (Constants.TerminalInfo.Display.Width > Constants.TerminalInfo.Display.Height ? infoImageHeight/4 : 3);
+				leftImagesOffset -= imageHeight + (TerminalInfo.Display.Width > TerminalInfo.Display.Height ? infoImageHeight/4 : 3);
 				graphics.DrawImageTransparent(item.Image, new Rectangle(leftImagesOffset, Math.Max(Top, (Top + Height - imageHeight) / 2), imageHeight, imageHeight));
 
 				// Icons stop once they reach the middle of the bar, so the caption keeps at least
@@ -402,7 +402,7 @@ namespace ClientTypesWM.BaseControls
 
 			// One more gap separates the last icon from the caption.
 			if (InfoImagesRight != null && InfoImagesRight.Count > 0)
-				leftImagesOffset -= (Constants.TerminalInfo.Display.Width > Constants.TerminalInfo.Display.Height ? infoImageHeight/4 : 3);
+				leftImagesOffset -= (TerminalInfo.Display.Width > TerminalInfo.Display.Height ? infoImageHeight/4 : 3);
 		}
 
 		Brush backgroundBrush;

@@ -1,10 +1,8 @@
 using System;
 using System.Drawing;
 using ClientTypesWM.BaseControls;
-using Constants;
 using GlobalTypesWM;
 using GlobalTypes;
-using Resources = Constants.Resources;
 
 namespace ClientTypesWM.Forms
 {

@@ -26,6 +26,17 @@ namespace ClientTypesWM.Forms
         /// <summary>
         /// Англ. буквы
         /// </summary>
-        EnLetters = 0x03
+        EnLetters = 0x03,
+
+        // Те же наборы под другими именами
+        NONE = None,
+        Numbers = Digits,
+        Numeric = Digits,
+        NumsAllDash = Digits,
+        LettersRus = RuLetters,
+        LettersEng = EnLetters,
+        ABC = EnLetters,
+        EnglishBig = EnLetters,
+        EnglishSmall = EnLetters
     }
 }

@@ -19,6 +19,7 @@ namespace ClientTypesWM.Forms
         /// Кнпока OK
         /// </summary>
         OK,
+        Ok = OK,
 
         /// <summary>
         /// Кнопки Да Нет

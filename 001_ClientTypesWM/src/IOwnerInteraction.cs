@@ -1,0 +1,9 @@
+namespace ClientTypesWM
+{
+    /// <summary>
+    /// Интерфейс взаимодействия с клиентским контроллером
+    /// </summary>
+    public interface IOwnerInteraction
+    {
+    }
+}
