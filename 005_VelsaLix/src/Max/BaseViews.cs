@@ -104,6 +104,14 @@ namespace Max
         public delegate void AddWaitTableRowInfoDelegate(short idTable,string idRow);
         public delegate void WaitingDelegate(bool isWaiting);
 
+        /// <summary>
+        /// Seconds a message view shown with this timeout stays open before it closes itself.
+        /// </summary>
+        static class MessageViewTimeout
+        {
+            public const int ShowMessageViewSpecifiedTimeout = 10;
+        }
+
         #endregion Delegates
 
 
@@ -167,6 +175,10 @@ namespace Max
             event CustomListItemSelectedDelegate OnCustomListItemSelected;         
         }
 
+        interface ICustomizingGridView : IBaseCustomizingListView
+        {
+        }
+
         public interface ICustomMessageClientView : IDriverTerminalClientView
         {
             void SetCustomMessageParams(CustomizingMessageViewDescriptor customMessageDescriptor);
@@ -183,6 +195,10 @@ namespace Max
             event EventHandler OnOptions;
             event EventHandler OnAbout;
             event EventHandler OnGPS;
+        }
+
+        interface IConnectedClientView : IDriverTerminalClientView
+        {
         }
 
         interface IViewConnecting : ITerminalClientView
@@ -280,6 +296,10 @@ namespace Max
         public interface IIndicatorsClientView : IDriverTerminalClientView
         {
             void SetIndicatorsParams(IndicatorsViewDescriptor indicatorsViewDescriptor);
+        }
+
+        public interface IIdleView : IIndicatorsClientView
+        {
         }
 
          /// <summary>

@@ -1,4 +1,3 @@
-using GlobalTypes.Interfaces;
 
 namespace Max
 {

@@ -14,7 +14,7 @@ using Max.Client;
 using GPSWM;
 using ClientTypesWM;
 using VelsaLix;
-using ClientTypesWM.Constants;
+using static ClientTypesWM.Constants;
 using TaxiExchangeTypes.Terminals;
 using VelsaLix.Java.Packets;
 using Communications.Sockets.Packets;

@@ -136,11 +136,11 @@ namespace ClientTypesWM.BaseControls
                 indicatorInfo.ApplyDelta();
 
                 if ((oldValue >= 0 && indicatorInfo.Value < 0 && indicatorInfo.DeltaType == IndicatorDeltaType.Desc) ||
-                    (oldValue <= 0 && indicatorInfo.Value > 0 && indicatorInfo.DeltaType == IndicatorDeltaType.Asc))
+                    (oldValue <= 0 && indicatorInfo.Value > 0 && indicatorInfo.DeltaType == IndicatorDeltaType.Inc))
                 {
                     // The signal type is toggled, so a second crossing flips it back. Zero actions
                     // run afterwards and can override this.
-                    indicatorInfo.IndicatorSignalType = indicatorInfo.IndicatorSignalType == IndicatorSignalType.Silent ? IndicatorSignalType.Signal : IndicatorSignalType.Silent;
+                    indicatorInfo.IndicatorSignalType = indicatorInfo.IndicatorSignalType == IndicatorSignalType.Normal ? IndicatorSignalType.Signal : IndicatorSignalType.Normal;
                     ProcessZeroActions();
                 }
                 if (OwnerList != null) OwnerList.OnInvalidate();
@@ -377,7 +377,7 @@ namespace ClientTypesWM.BaseControls
             // brush, which is red by default.
             graphics.DrawString(
                 indicatorInfo.ToString(), IndicatorFont,
-                indicatorInfo.IndicatorSignalType == IndicatorSignalType.Silent ? textBrush : SignalIndicatorBrush,
+                indicatorInfo.IndicatorSignalType == IndicatorSignalType.Normal ? textBrush : SignalIndicatorBrush,
                 preTextRect.X + (preTextRect.Width - inticatorWidth) / 2, preTextRect.Y + preTextHeight);
 
             // Post text is anchored to the bottom of the item's measured height.

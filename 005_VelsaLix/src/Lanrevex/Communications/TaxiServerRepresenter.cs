@@ -11,7 +11,6 @@ using CommunicationsWM.Sockets;
 using Communications.Sockets.Packets;
 
 using Max.Communications.TaxiCommands;
-using Ionic.Zip;
 
 namespace Max.Communications
 {

@@ -11,11 +11,11 @@ namespace Max.Communications
 	{
 		public CustomizingMessageViewDescriptor(	string caption, 
 													string message, 
-													List<TerminalCommandCodes> leftButtons, 
-													List<TerminalCommandCodes> rightButtons, 
-													Dictionary<TerminalCommandCodes, string> buttonText, 
-													TerminalState showInState, 
-													List<byte> showInSubStates)
+													List<TerminalCommandCodes> leftButtons = null, 
+													List<TerminalCommandCodes> rightButtons = null, 
+													Dictionary<TerminalCommandCodes, string> buttonText = null, 
+													TerminalState showInState = TerminalState.Unknown, 
+													List<byte> showInSubStates = null)
 			: base(caption, leftButtons, rightButtons, buttonText, showInState, showInSubStates)
 		{
 			Message = message;

@@ -41,11 +41,16 @@ namespace Max.Controls
 			this.commands = commands;
 		}
 
+		public CustomizingForm()
+			: this(string.Empty, null, null, new OwnerDrawList(-1 * Program.clientPointConverter.PointToScreen(new System.Drawing.Point(0, 0)).Y))
+		{
+		}
+
 		/// <summary>
 		/// Left buttons keep their order and right buttons are appended in reverse. If no left
 		/// command was added, the first right button goes first and the rest follow in reverse.
 		/// Example: left empty, right [A, B, C] gives A, C, B. Left [X], right [A, B, C] gives X,
-		/// C, B, A. CMD_NONE entries are dropped.
+		/// C, B, A. Unknown entries are dropped.
 		/// </summary>
 		protected List<CommandItem> CombineLeftAndRightCommands(List<TerminalCommandCodes> leftButtons, List<TerminalCommandCodes> rightButtons)
 		{
@@ -55,7 +60,7 @@ namespace Max.Controls
 			{
 				foreach (TerminalCommandCodes commandCode in leftButtons)
 				{
-					if (commandCode != TerminalCommandCodes.CMD_NONE)
+					if (commandCode != TerminalCommandCodes.Unknown)
 						result.Add(new CommandItem((int)commandCode, TerminalCommandCodesToStr.ToStringWM(commandCode)));
 				}
 			}
@@ -66,14 +71,14 @@ namespace Max.Controls
 				// end = 1 keeps the reverse loop from adding rightButtons[0] a second time.
 				if (result.Count == 0 && rightButtons.Count > 0)
 				{
-					if (rightButtons[0] != TerminalCommandCodes.CMD_NONE)
+					if (rightButtons[0] != TerminalCommandCodes.Unknown)
 						result.Add(new CommandItem((int)rightButtons[0], TerminalCommandCodesToStr.ToStringWM(rightButtons[0])));
 					end = 1;
 				}
 
 				for (int i = rightButtons.Count - 1; i >= end; i--)
 				{
-					if (rightButtons[i] != TerminalCommandCodes.CMD_NONE)
+					if (rightButtons[i] != TerminalCommandCodes.Unknown)
 						result.Add(new CommandItem((int)rightButtons[i], TerminalCommandCodesToStr.ToStringWM(rightButtons[i])));
 				}
 			}
@@ -83,7 +88,7 @@ namespace Max.Controls
 
 		/// <summary>
 		/// Fire key: with one command, or more than two, it runs the first command. With two, it
-		/// prefers CMD_CloseList, then CMD_Close, in either slot. Otherwise it falls back to base.
+		/// prefers SPECIAL_COMMAND_CLOSE, in either slot. Otherwise it falls back to base.
 		/// Returning true also covers a press swallowed inside the timeout window.
 		/// </summary>
 		protected override bool ProcessFireEvent()
@@ -111,22 +116,22 @@ namespace Max.Controls
 						int id1 = Commands[0].IdAsInt;
 						int id2 = Commands[1].IdAsInt;
 
-						if (id1 == (int)TerminalCommandCodes.CMD_CloseList)
+						if (id1 == (int)TerminalCommandCodes.SPECIAL_COMMAND_CLOSE)
 						{
 							ProcessMenuCommand(0, Commands[0]);
 							return true;
 						}
-						else if (id2 == (int)TerminalCommandCodes.CMD_CloseList)
+						else if (id2 == (int)TerminalCommandCodes.SPECIAL_COMMAND_CLOSE)
 						{
 							ProcessMenuCommand(0, Commands[1]);
 							return true;
 						}
-						else if (id1 == (int)TerminalCommandCodes.CMD_Close)
+						else if (id1 == (int)TerminalCommandCodes.SPECIAL_COMMAND_CLOSE)
 						{
 							ProcessMenuCommand(0, Commands[0]);
 							return true;
 						}
-						else if (id2 == (int)TerminalCommandCodes.CMD_Close)
+						else if (id2 == (int)TerminalCommandCodes.SPECIAL_COMMAND_CLOSE)
 						{
 							ProcessMenuCommand(0, Commands[1]);
 							return true;
@@ -337,11 +342,11 @@ namespace Max.Controls
 		}
 
 		/// <summary>
-		/// CMD_Cancel closes the view here and is never raised as a command event.
+		/// CMD_CANCEL closes the view here and is never raised as a command event.
 		/// </summary>
 		protected virtual void ProcessMenuCommand(int idOperation, CommandItem command)
 		{
-			if (command.IdAsInt == (int)TerminalCommandCodes.CMD_Cancel)
+			if (command.IdAsInt == (int)TerminalCommandCodes.CMD_CANCEL)
 				WantCloseView();
 			else
 				RaiseExecuteCommandEvent(idOperation, (TerminalCommandCodes)command.IdAsInt);

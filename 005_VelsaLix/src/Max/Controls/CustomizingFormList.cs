@@ -36,6 +36,11 @@ namespace Max.Controls
 			this.idList = idList;
 		}
 
+		public CustomizingFormList()
+			: this(false, -1, string.Empty, null, null, string.Empty)
+		{
+		}
+
 		private short idList = -1;
 		
 		public short IdList

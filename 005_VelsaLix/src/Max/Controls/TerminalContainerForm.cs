@@ -8,7 +8,7 @@ using ClientTypesWM.UI;
 using ClientTypesWM.BaseControls;
 using ClientTypesWM;
 using System.Drawing;
-using ClientTypesWM.Constants;
+using static ClientTypesWM.Constants;
 using ClientTypesWM.Forms;
 using ClientTypesWM.UI.ColorSchemes;
 using TaxiGlobalTypes;
@@ -416,7 +416,7 @@ namespace Max.Controls
             // background as it was.
             switch (Program.taxiClientController.TerminalAlertingState)
             {
-                case DriverTerminalClientController.TerminalAlertingStateEnum.UnknownState:
+                case DriverTerminalClientController.TerminalAlertingStateEnum.Normal:
                     {
                         titleBarExtraInfo.Background = titleBar.Background = StyleProvider.Instance.Background;
                     }

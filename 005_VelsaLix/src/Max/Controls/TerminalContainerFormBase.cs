@@ -1,9 +1,6 @@
 using System.Windows.Forms;
 using ClientTypesWM.Forms;
-using ClientTypesWM.BaseControls.UIElements;
-using ClientTypesWM.BaseControls.UIForm;
 using ClientTypesWM.UI.ColorSchemes;
-using Ionic.Zip;
 using Max.Signaling;
 
 namespace Max.Controls

@@ -148,7 +148,7 @@ namespace Max.ViewRepresentersForStates
                             // An empty integer is sent as 0. A value outside the int range throws
                             // OverflowException, which skips this handler and reaches ShowError in
                             // the outer catch.
-                            if (ivInfo.InputValueType == InputValueType.Integer)
+                            if (ivInfo.InputValueType == InputValueType.Numeric)
                             {
                                 try
                                 {
@@ -287,11 +287,11 @@ namespace Max.ViewRepresentersForStates
         {
             this.ShowViewInternal(view);
 
-            view.OnListItemSelected += new Max.CustomizingListItemSelectedDelegate(customList_OnListItemSelected);
-            view.OnGetTable += new Max.RequetTableInfoDelegate(this.CustomSelectView_OnGetTable);
-            view.OnGetTableRow += new Max.RequetTableRowInfoDelegate(this.CustomSelectView_OnGetTableRow);
-            view.OnAddWaitTableInfo += new Max.AddWaitTableInfoDelegate(this.CustomSelectView_OnAddWaitTableInfo);
-            view.OnAddWaitTableRowInfo += new Max.AddWaitTableRowInfoDelegate(this.CustomSelectView_OnAddWaitTableRowInfo);
+            view.OnListItemSelected += new CustomizingListItemSelectedDelegate(customList_OnListItemSelected);
+            view.OnGetTable += new RequetTableInfoDelegate(this.CustomSelectView_OnGetTable);
+            view.OnGetTableRow += new RequetTableRowInfoDelegate(this.CustomSelectView_OnGetTableRow);
+            view.OnAddWaitTableInfo += new AddWaitTableInfoDelegate(this.CustomSelectView_OnAddWaitTableInfo);
+            view.OnAddWaitTableRowInfo += new AddWaitTableRowInfoDelegate(this.CustomSelectView_OnAddWaitTableRowInfo);
             view.OnCheckIsWaiting += new EventHandler(this.CustomSelectView_OnCheckIsWaiting);
             view.OnWaiting += new WaitingDelegate(CustomSelectView_OnWaiting);
         }

@@ -1,8 +1,6 @@
 using ClientTypesWM;
 using GlobalTypes;
 using Max.Communications;
-using Max.Views;
-using Max.Views.States;
 
 namespace Max.ViewRepresentersForStates
 {

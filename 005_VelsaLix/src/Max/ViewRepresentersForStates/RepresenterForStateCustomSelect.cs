@@ -4,7 +4,6 @@ using Max.Client;
 using Max.Communications;
 using Max.TerminalTypes;
 using TaxiGlobalTypes.Terminals;
-using TaxiGlobalTypes.TerminalMessages;
 using VelsaLix.Terminals;
 using ClientTypesWM;
 using GlobalTypes;

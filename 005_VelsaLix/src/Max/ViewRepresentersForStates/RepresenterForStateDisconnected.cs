@@ -250,9 +250,9 @@ namespace Max.ViewRepresentersForStates
         {
             try
             {
-                if (this.HostForm.InvokeRequired)
+                if (HostForm.InvokeRequired)
                 {
-                    this.HostForm.BeginInvoke(new EmptyParamsDelegate(this.Dispose));
+                    HostForm.BeginInvoke(new EmptyParamsDelegate(this.Dispose));
                 }
                 else
                 {
@@ -656,9 +656,9 @@ namespace Max.ViewRepresentersForStates
             try
             {
 
-                if (this.HostForm.InvokeRequired)
+                if (HostForm.InvokeRequired)
                 {
-                    this.HostForm.BeginInvoke(new EmptyParamsDelegate(this.ShowMainForm));
+                    HostForm.BeginInvoke(new EmptyParamsDelegate(this.ShowMainForm));
                 }
                 else
                 {

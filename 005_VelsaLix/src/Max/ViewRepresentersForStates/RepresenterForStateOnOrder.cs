@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using ClientTypesWM;
 using GlobalTypes;
 using Max.Client;
 using Max.TerminalTypes;
@@ -727,9 +728,9 @@ namespace Max.ViewRepresentersForStates
             defaultRightItems.Add(TerminalCommandCodes.CMD_Connected);
             // Whatever applies, this list always has nine entries; commands that don't apply are
             // added as 0.
-            defaultRightItems.Add(SessionParams.MarginsForManualAdding != null && SessionParams.MarginsForManualAdding.Count > 0 ? TerminalCommandCodes.CMD_RemovedMargin : 0);
-            defaultRightItems.Add(OrderJournal.ManualAddedMargins != null && OrderJournal.ManualAddedMargins.Count > 0 ? TerminalCommandCodes.CMD_ResetRemovedMargin : 0);
-            defaultRightItems.Add(DriverTerminalClientController.OnOrderStateInfo.CanDriverSetCost ? TerminalCommandCodes.CMD_SetCostByDriver : 0);
+            defaultRightItems.Add(SessionParams.MarginsForManualAdding != null && SessionParams.MarginsForManualAdding.Count > 0 ? TerminalCommandCodes.CMD_AddMargins : 0);
+            defaultRightItems.Add(OrderJournal.ManualAddedMargins != null && OrderJournal.ManualAddedMargins.Count > 0 ? TerminalCommandCodes.CMD_RemoveMargins : 0);
+            defaultRightItems.Add(DriverTerminalClientController.OnOrderStateInfo.CanDriverSetCost ? TerminalCommandCodes.SPECIAL_COMMAND_SET_MANUAL_COST : 0);
             defaultRightItems.Add(TerminalCommandCodes.CMD_Pricing);
             defaultRightItems.Add(TerminalCommandCodes.CMD_ASK_CALL);
             ciview.SetCompliteInfoOrderParams(new CompliteOrderInfoViewDescriptor(defaultLeftItems, defaultRightItems, null));
@@ -749,8 +750,8 @@ namespace Max.ViewRepresentersForStates
             List<TerminalCommandCodes> defaultLeftItems = new List<TerminalCommandCodes>();
             defaultLeftItems.Add(TerminalCommandCodes.SPECIAL_COMMAND_CLOSE);
             List<TerminalCommandCodes> defaultRightItems = new List<TerminalCommandCodes>();
-            defaultRightItems.Add(SessionParams.MarginsForManualAdding != null && SessionParams.MarginsForManualAdding.Count > 0 ? TerminalCommandCodes.CMD_RemovedMargin : 0);
-            defaultRightItems.Add(OrderJournal.ManualAddedMargins != null && OrderJournal.ManualAddedMargins.Count > 0 ? TerminalCommandCodes.CMD_ResetRemovedMargin : 0);
+            defaultRightItems.Add(SessionParams.MarginsForManualAdding != null && SessionParams.MarginsForManualAdding.Count > 0 ? TerminalCommandCodes.CMD_AddMargins : 0);
+            defaultRightItems.Add(OrderJournal.ManualAddedMargins != null && OrderJournal.ManualAddedMargins.Count > 0 ? TerminalCommandCodes.CMD_RemoveMargins : 0);
             pricingView.SetComplitedOrderParams(new ComplitedOrderViewDescriptor(defaultLeftItems, defaultRightItems, null));
             BuildOrderPricing(pricingView);
             pricingView.OnCloseView += new EventHandler(pricingView_OnCloseView);
@@ -1046,9 +1047,9 @@ namespace Max.ViewRepresentersForStates
                             TerminalCommandCodes.CMD_GET_ORDER_DESCRIPTION,
                             TerminalCommandCodes.CMD_BOOKING,TerminalCommandCodes.CMD_My_Booking, TerminalCommandCodes.CMD_ASK_CALL,TerminalCommandCodes.SPECIAL_COMMAND_SEND_MSG,
                             TerminalCommandCodes.CMD_ChangeFreeTime, TerminalCommandCodes.CMD_ChangeAreas, TerminalCommandCodes.CMD_Stay }),
-                                new Dictionary<TerminalCommandCodes, string>(new KeyValuePair<TerminalCommandCodes, string>[] {
-                            new KeyValuePair<TerminalCommandCodes, string>(TerminalCommandCodes.CMD_ChangeAreas, "Район освобождения"),
-                            new KeyValuePair<TerminalCommandCodes, string>(TerminalCommandCodes.CMD_ChangeFreeTime, "Время освобождения")}), TerminalState.Unknown));
+                                new Dictionary<TerminalCommandCodes, string>() {
+                            { TerminalCommandCodes.CMD_ChangeAreas, "Район освобождения" },
+                            { TerminalCommandCodes.CMD_ChangeFreeTime, "Время освобождения" }}, TerminalState.Unknown));
                     break;
                 case WithClientViewType.Taxometer:
                     currentView = DriverTerminalViewsFactory.GetClientView(ViewType.Taxometer) as ITaxometerView;
@@ -1061,10 +1062,10 @@ namespace Max.ViewRepresentersForStates
                             TerminalCommandCodes.CMD_GET_ORDER_DESCRIPTION,
                             TerminalCommandCodes.CMD_BOOKING,TerminalCommandCodes.CMD_My_Booking, TerminalCommandCodes.CMD_ASK_CALL,TerminalCommandCodes.SPECIAL_COMMAND_SEND_MSG,
                             TerminalCommandCodes.CMD_ChangeFreeTime, TerminalCommandCodes.CMD_ChangeAreas, TerminalCommandCodes.CMD_Stay }),
-                        new Dictionary<TerminalCommandCodes, string>(new KeyValuePair<TerminalCommandCodes, string>[]{ 
-                            new KeyValuePair<TerminalCommandCodes, string>(TerminalCommandCodes.CMD_CANCEL, "Продолжить"),
-                            new KeyValuePair<TerminalCommandCodes, string>(TerminalCommandCodes.CMD_ChangeAreas, "Район освобождения"),
-                            new KeyValuePair<TerminalCommandCodes, string>(TerminalCommandCodes.CMD_ChangeFreeTime, "Время освобождения")}));
+                        new Dictionary<TerminalCommandCodes, string>() { 
+                            { TerminalCommandCodes.CMD_CANCEL, "Продолжить" },
+                            { TerminalCommandCodes.CMD_ChangeAreas, "Район освобождения" },
+                            { TerminalCommandCodes.CMD_ChangeFreeTime, "Время освобождения" }});
                     (currentView as ITaxometerView).SetParams(viewDescriptor);
                     break;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ClientTypesWM;
-using ClientTypesWM.Constants;
+using static ClientTypesWM.Constants;
 using GlobalTypes;
 using TaxiGlobalTypes.Terminals;
 using TaxiGlobalTypes.DriverTerminals;

@@ -6,7 +6,6 @@ using ClientTypesWM.Forms;
 using ClientTypesWM.BaseControls;
 using TaxiGlobalTypes.DriverTerminals;
 using Max.Resources;
-using Max.ClientController.Services;
 
 namespace Max.ViewRepresentersForStates.Views
 {

@@ -20,18 +20,18 @@ namespace Max.ViewRepresentersForStates.Views
             : base(string.Empty, null, null, new OwnerDrawList(-1 * Program.clientPointConverter.PointToScreen(new Point(0, 0)).Y))
         {
             // The screen only shows information, so list rows cannot be selected.
-            ContainerElement.AllowSelection = false;
+            ((OwnerDrawList)ContainerElement).AllowSelection = false;
         }
 
         public void AddTextLine(string text)
         {
-            List<OwnerDrawListItem> itemList = ContainerElement.Items;
+            List<OwnerDrawListItem> itemList = ((OwnerDrawList)ContainerElement).Items;
             itemList.Add(new OwnerDrawListItem(text) { HideBorder = true });
         }
 
         public void AddIndicatorLine(int value)
         {
-            List<OwnerDrawListItem> itemList = ContainerElement.Items;
+            List<OwnerDrawListItem> itemList = ((OwnerDrawList)ContainerElement).Items;
             // The indicator row gets the same item list it is added to.
             itemList.Add(new OwnerDrawListItem_Indicator(
                 string.Empty,
@@ -39,7 +39,7 @@ namespace Max.ViewRepresentersForStates.Views
                 {
                     Type = VelsaLix.Terminals.TerminalCounterItemInfoType.Indicator
                 },
-                ContainerElement.Items)
+                ((OwnerDrawList)ContainerElement).Items)
                 {
                     HideBorder = true 
                 });
@@ -47,7 +47,7 @@ namespace Max.ViewRepresentersForStates.Views
 
         public void ResetContent()
         {
-            ContainerElement.Items.Clear();
+            ((OwnerDrawList)ContainerElement).Items.Clear();
         }
 
         public void SetCompliteInfoOrderParams(CompliteOrderInfoViewDescriptor viewDescriptor)

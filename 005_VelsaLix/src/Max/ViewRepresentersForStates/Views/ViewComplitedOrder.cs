@@ -2,8 +2,6 @@ using System.Drawing;
 using ClientTypesWM.BaseControls;
 using ClientTypesWM.BaseControls.List;
 using Max.Controls;
-using Max.ViewRepresentersForStates.ComplitedOrders;
-using Max.ViewRepresentersForStates.ViewRepresenters;
 using TaxiGlobalTypes.Terminals;
 using VelsaLix.Terminals;
 using ClientTypesWM;

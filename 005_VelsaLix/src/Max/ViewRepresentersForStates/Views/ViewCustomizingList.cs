@@ -16,10 +16,11 @@ using TaxiGlobalTypes.Terminals;
 using VelsaLix;
 using VelsaLix.Terminals;
 using ButtonsMenuForm = ClientTypesWM.Forms.ButtonsMenuForm;
+using DrawItemState = ClientTypesWM.BaseControls.DrawItemState;
 
 namespace Max.ViewRepresentersForStates.Views
 {
-    public class ViewCustomizingList : CustomizingFormList, ICustomizingListView
+    public class ViewCustomizingList : CustomizingFormList, ICustomizingListView, ITableInfoListener
     {
         /// <summary>
         /// ItemResult of the info middle key; it differs from the -2 used by command-group keys.
@@ -582,7 +583,7 @@ namespace Max.ViewRepresentersForStates.Views
             // The table id decides the role. The left or right button table rebuilds that key; any
             // other table appends its rows, read from TablesStorage, as list content without
             // clearing existing items.
-            if (table.IdTable == (TerminalTableCodes)this.viewDescriptor.IdLeftButtonsTable)
+            if (table.IdTable == this.viewDescriptor.IdLeftButtonsTable)
             {
                 this.leftButtons = new List<TerminalCommandCodes>();
                 this.leftCommandElements.Clear();
@@ -619,7 +620,7 @@ namespace Max.ViewRepresentersForStates.Views
                     this.AddMenuCommands(1, -1, new List<TerminalCommandCodes>() { this.MiddleCommand }, null);
                 }
             }
-            else if (table.IdTable == (TerminalTableCodes)this.viewDescriptor.IdRightButtonsTable)
+            else if (table.IdTable == this.viewDescriptor.IdRightButtonsTable)
             {
                 this.rightButtons = new List<TerminalCommandCodes>();
                 foreach (var item in table.Rows)

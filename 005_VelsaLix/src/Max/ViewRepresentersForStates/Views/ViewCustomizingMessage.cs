@@ -2,7 +2,6 @@ using System;
 using ClientTypesWM;
 using Max.Communications;
 using Max.Controls;
-using Max.Controls.Buttons;
 
 namespace Max.ViewRepresentersForStates.Views
 {

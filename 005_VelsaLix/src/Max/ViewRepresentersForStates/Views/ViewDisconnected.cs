@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using ClientTypesWM;
 using ClientTypesWM.Forms;
-using ClientTypesWM.BaseControls.GestureExtender;
 using ClientTypesWM.BaseControls;
 using Max.Resources;
 using GlobalTypesWM.Options;

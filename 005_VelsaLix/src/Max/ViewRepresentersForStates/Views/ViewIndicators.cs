@@ -5,7 +5,7 @@ using ClientTypesWM;
 using Max.Controls;
 using Max.Communications;
 using ClientTypesWM.BaseControls;
-using ClientTypesWM.Constants;
+using static ClientTypesWM.Constants;
 using TaxiGlobalTypes.DriverTerminals;
 using Max.Resources;
 

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using ClientTypesWM;
 using ClientTypesWM.BaseControls;
-using ClientTypesWM.Constants;
+using static ClientTypesWM.Constants;
 using ClientTypesWM.Forms;
 using GlobalTypesWM;
 using Max.Controls;

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using ClientTypesWM;
 using ClientTypesWM.BaseControls;
 using ClientTypesWM.Forms;
-using ClientTypesWM.Constants;
+using static ClientTypesWM.Constants;
 using Max.Controls;
 using System.Globalization;
 

@@ -9,9 +9,7 @@ using Max.Client;
 using ClientTypesWM;
 using ClientTypesWM.Forms;
 using ClientTypesWM.BaseControls;
-using ClientTypesWM.Resources;
-using ClientTypesWM.Constants;
-using ClientTypesWM.Constants.Resources;
+using static ClientTypesWM.Constants;
 using CommunicationsWM;
 using GlobalTypesWM;
 

@@ -1,6 +1,6 @@
 using ClientTypesWM;
 using ClientTypesWM.BaseControls;
-using ClientTypesWM.Constants;
+using static ClientTypesWM.Constants;
 using Max.Controls;
 
 namespace Max.ViewRepresentersForStates.Views

@@ -8,7 +8,6 @@ using GPSWM;
 using GPSWM.Devices;
 using GPSWM.Devices.Serial;
 using GlobalTypesWM;
-using Max.ViewRepresentersForStates.Views.Keyboards.U;
 
 namespace Max.ViewRepresentersForStates.Views.Options
 {

@@ -5,7 +5,6 @@ using ClientTypesWM.BaseControls;
 using ClientTypesWM.Forms;
 using GlobalTypesWM;
 using Max.Controls;
-using Max.Controls.Canvases;
 
 namespace Max.ViewRepresentersForStates.Views.Options
 {

@@ -2,16 +2,11 @@ using System;
 using System.Collections.Generic;
 
 using GlobalTypes;
-using GlobalTypes.Server;
-using GlobalTypes.Client;
 
 using ClientTypesWM.BaseControls;
 using ClientTypesWM.Forms;
 using GlobalTypesWM;
-using VelsaLix.Types;
 using VelsaLix.Terminals;
-using GlobalTypes.Entities;
-using Max.Entities.TypedObjectParams;
 using ClientTypesWM;
 using System.IO;
 

@@ -4,7 +4,7 @@ using System.Drawing;
 using GlobalTypes;
 using ClientTypesWM;
 using ClientTypesWM.BaseControls;
-using ClientTypesWM.Constants;
+using static ClientTypesWM.Constants;
 using TaxiGlobalTypes.DriverTerminals;
 
 namespace Max.ViewRepresentersForStates.Views.Options
