@@ -17,6 +17,7 @@ namespace ClientTypesWM
 			/// <summary>
 			/// Field order and types follow the native structure read by GetSystemPowerStatusEx.
 			/// </summary>
+			[StructLayout(LayoutKind.Sequential)]
 			internal class SYSTEM_POWER_STATUS_EX
 			{
 				public byte ACLineStatus;
@@ -44,6 +45,7 @@ namespace ClientTypesWM
 				public uint BackupBatteryFullLifeTime;
 			}
 
+			[StructLayout(LayoutKind.Sequential)]
 			internal class SYSTEM_POWER_STATUS_EX2
 			{
 				public byte ACLineStatus;
