@@ -1,0 +1,229 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using ClientTypesWM.BaseControls;
+using ClientTypesWM.BaseControls.List;
+using Max;
+using Max.Client;
+using VelsaLix.Terminals;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Max.exe as its user runs it: Program.Main on its own thread, with terminal.mto in the
+    /// program's folder pointing at the dispatch server's stand-in (stubs/server) on a free
+    /// loopback port. Program.Main runs once a process, so every test of the running program
+    /// shares it (collection "Program") and brings it to the state it needs.
+    /// </summary>
+    public class ProgramFixture : IDisposable
+    {
+        public static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
+        public static readonly string Root = Path.GetFullPath(Path.Combine(Bin, "..", "..", "..", ".."));
+
+        readonly Thread main;
+        readonly List<string> log = new List<string>();
+        int mark;
+        public Exception MainError;
+        public Process Server;
+        public int Port;
+
+        public ProgramFixture()
+        {
+            Environment.SetEnvironmentVariable("ALSA_CONFIG_PATH", Path.Combine(Root, "stubs", "native", "asoundrc"));
+            foreach (string file in new[] { "resources.dat", "tables.dat", "OrderJournalStore.dat" })
+                File.Delete(Path.Combine(Bin, file));
+            Server = StartServer(out Port);
+            File.WriteAllText(Path.Combine(Bin, "terminal.mto"), "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings>" +
+                "<add key=\"servers\" value=\"127.0.0.1:" + Port + "\" /><add key=\"login\" value=\"driver7\" />" +
+                "<add key=\"password\" value=\"secret\" /></appSettings></configuration>");
+
+            main = new Thread(() => { try { typeof(MainForm).Assembly.EntryPoint.Invoke(null, null); } catch (Exception e) { MainError = e; } });
+            main.Start();
+            Assert.True(WaitFor(() => Program.mainForm != null && Program.mainForm.IsHandleCreated, 30, false), "The main form was not made. " + MainError);
+        }
+
+        /// <summary>
+        /// The stand-in server, started with the given options; its log is kept for WaitLog.
+        /// </summary>
+        public Process StartServer(out int port, string options = "")
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var server = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "DispatchServer.exe") + "\" " + port + " " + options)
+            {
+                UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true
+            });
+            server.OutputDataReceived += (s, e) => { if (e.Data != null) lock (log) log.Add(e.Data); };
+            server.BeginOutputReadLine();
+            int listening = port;
+            Assert.True(WaitFor(() => { lock (log) return log.Any(l => l.Contains("listening on 127.0.0.1:" + listening)); }, 30, false));
+            return server;
+        }
+
+        public DriverTerminalClientController Controller { get { return Program.taxiClientController; } }
+
+        public TerminalState State { get { return Program.statesController.CurrentState; } }
+
+        public T Ui<T>(Func<T> func)
+        {
+            return (T)Program.mainForm.Invoke(func);
+        }
+
+        public void Ui(Action action)
+        {
+            Program.mainForm.Invoke(action);
+        }
+
+        /// <summary>
+        /// The form on top: the last visible screen opened over the main form.
+        /// </summary>
+        public UIForm Top
+        {
+            get { return Ui(() => TopForm); }
+        }
+
+        static UIForm TopForm
+        {
+            get { return Application.OpenForms.OfType<UIForm>().LastOrDefault(f => f.Visible && !(f is MainForm)) ?? Program.mainForm; }
+        }
+
+        static IEnumerable<UIElement> Elements(IEnumerable<UIElement> elements)
+        {
+            foreach (UIElement element in elements)
+            {
+                yield return element;
+                if (element is Canvas)
+                    foreach (UIElement child in Elements(((Canvas)element).Children))
+                        yield return child;
+            }
+        }
+
+        static void Call(Control control, string method, object args)
+        {
+            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new[] { args });
+        }
+
+        /// <summary>
+        /// Taps the button with this caption on the form on top, as a finger would: a soft key
+        /// of the menu bar by its key, a button of a list at its middle.
+        /// </summary>
+        public void Tap(string caption)
+        {
+            Ui(() =>
+            {
+                UIForm form = TopForm;
+                var seen = new List<string>();
+                foreach (UIElement element in Elements(form.Canvas.Children))
+                {
+                    var bar = element as MenuBar;
+                    if (bar != null && bar.Height > 0)
+                    {
+                        for (int i = 0; i < bar.MenuItemsOnScreen; i++)
+                        {
+                            seen.Add(bar.Items[i].Text);
+                            if (bar.Items[i].Text == caption && (i == 0 || i == bar.MenuItemsOnScreen - 1))
+                            {
+                                Call(form, "OnKeyDown", new KeyEventArgs(i == 0 ? Keys.F1 : Keys.F2));
+                                return;
+                            }
+                        }
+                    }
+                    var list = element as ButtonsList;
+                    if (list != null && list.Visible)
+                    {
+                        foreach (ButtonsListItem item in list.MenuItems)
+                        {
+                            seen.Add(item.Text);
+                            if (item.Text == caption)
+                            {
+                                var at = new MouseEventArgs(MouseButtons.Left, 1, item.Left + item.Width / 2, item.Top + item.Height / 2, 0);
+                                Call(form, "OnMouseDown", at);
+                                Call(form, "OnMouseUp", at);
+                                Call(form, "OnClick", EventArgs.Empty);
+                                return;
+                            }
+                        }
+                    }
+                }
+                throw new InvalidOperationException(string.Format("No \"{0}\" on {1}: {2}", caption, form.GetType().Name, string.Join(", ", seen)));
+            });
+        }
+
+        public void Key(Keys key)
+        {
+            Ui(() => Call(TopForm, "OnKeyDown", new KeyEventArgs(key)));
+        }
+
+        /// <summary>
+        /// A command line for the stand-in server (its `help` lists them).
+        /// </summary>
+        public void Send(string line)
+        {
+            Server.StandardInput.WriteLine(line);
+            Server.StandardInput.Flush();
+        }
+
+        /// <summary>
+        /// Only log lines after this call count for WaitLog.
+        /// </summary>
+        public void MarkLog()
+        {
+            lock (log) mark = log.Count;
+        }
+
+        public bool WaitLog(string text, int seconds = 15)
+        {
+            return WaitFor(() => { lock (log) return log.Skip(mark).Any(l => l.Contains(text)); }, seconds, false);
+        }
+
+        public bool WaitFor(Func<bool> condition, int seconds = 15, bool onUi = true)
+        {
+            for (var until = DateTime.Now.AddSeconds(seconds); DateTime.Now < until; Thread.Sleep(100))
+                if (onUi ? Ui(condition) : condition())
+                    return true;
+            return false;
+        }
+
+        public bool WaitTop<T>(int seconds = 15) where T : UIForm
+        {
+            return WaitFor(() => TopForm is T, seconds);
+        }
+
+        /// <summary>
+        /// Logs on from the Disconnected screen, as the driver does, and waits for the state the
+        /// server sets.
+        /// </summary>
+        public void LogOn(TerminalState state = TerminalState.Connected)
+        {
+            if (State != TerminalState.Disconnected)
+                return;
+            Assert.True(WaitTop<Max.ViewRepresentersForStates.Views.ViewDisconnected>());
+            Tap("Подключиться");
+            Assert.True(WaitFor(() => State == state, 40), "Not logged on: " + State);
+        }
+
+        public void Dispose()
+        {
+            if (Program.mainForm != null)
+                Ui(() => Program.mainForm.CloseInternal());
+            main.Join(20000);
+            if (!Server.HasExited)
+                Server.Kill();
+        }
+    }
+
+    [CollectionDefinition("Program", DisableParallelization = true)]
+    public class ProgramCollection : ICollectionFixture<ProgramFixture>
+    {
+    }
+}
