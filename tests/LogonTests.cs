@@ -23,5 +23,22 @@ namespace Tests
             Assert.True(max.WaitLog("logon of \"driver7\" password \"secret\""));
             Assert.True(max.WaitTop<ViewConnected>());
         }
+
+        [Fact]
+        public void LogonDeniedShowsTheReason()
+        {
+            max.UseServer("--deny=BadPassword");
+            try
+            {
+                max.Tap("Подключиться");
+                Assert.True(max.WaitFor(() => max.Top is ClientTypesWM.Forms.MessageForm && ((ClientTypesWM.Forms.MessageForm)max.Top).Message.Contains("Неверный пароль"), 30));
+                Assert.Equal(TerminalState.Disconnected, max.State);
+                max.Key(System.Windows.Forms.Keys.F1);
+            }
+            finally
+            {
+                max.UseServer("");
+            }
+        }
     }
 }

@@ -212,6 +212,29 @@ namespace Tests
             Assert.True(WaitFor(() => State == state, 40), "Not logged on: " + State);
         }
 
+        /// <summary>
+        /// Back to the Disconnected screen, by the server's Disconnected state.
+        /// </summary>
+        public void LogOff()
+        {
+            if (State == TerminalState.Disconnected)
+                return;
+            Send("state Disconnected");
+            Assert.True(WaitFor(() => State == TerminalState.Disconnected, 20), "Not logged off: " + State);
+        }
+
+        /// <summary>
+        /// Logged off, the terminal is pointed at a new stand-in server started with these options.
+        /// </summary>
+        public void UseServer(string options)
+        {
+            LogOff();
+            if (!Server.HasExited)
+                Server.Kill();
+            Server = StartServer(out Port, options);
+            Controller.Options.SetValue("servers", "127.0.0.1:" + Port, true);
+        }
+
         public void Dispose()
         {
             if (Program.mainForm != null)

@@ -150,7 +150,7 @@ namespace Max.ViewRepresentersForStates
         }
 
         /// <summary>
-        /// Info, Warning and Error share one form that receives the type. Unknown and any other
+        /// Every message type shares one form that receives the type. Unknown and any other
         /// value throw.
         /// </summary>
         public static IMessageView GetMessageView(ClientTypesWM.MessageViewType viewType)
@@ -160,6 +160,10 @@ namespace Max.ViewRepresentersForStates
                 case ClientTypesWM.MessageViewType.Info:
                 case ClientTypesWM.MessageViewType.Warning:
                 case ClientTypesWM.MessageViewType.Error:
+                case ClientTypesWM.MessageViewType.YesNo:
+                case ClientTypesWM.MessageViewType.TwoButtonsMessageViewType:
+                case ClientTypesWM.MessageViewType.Updating:
+                case ClientTypesWM.MessageViewType.MessageYellow:
                     return new MessageForm(viewType);
 
                 case ClientTypesWM.MessageViewType.Unknown:
