@@ -4150,7 +4150,7 @@ namespace Max.Client
 		{
 			try
 			{
-				if (Math.Abs((TerminalTimeUtils.GetCurrentTime() - startSearchAreaByGpsTimestamp).TotalSeconds) > GpsSearchAreaMaxTimeInterval)
+				if (Math.Abs((TerminalTimeUtils.GetCurrentTime() - startSearchAreaByGpsTimestamp).TotalMilliseconds) > GpsSearchAreaMaxTimeInterval)
 				{
 					this.RaiseBreakSearchAreaByGps();
 					this.RaiseShowWarning("Район определить не удалось");
@@ -4190,6 +4190,7 @@ namespace Max.Client
 
 							searchAreaByGPSStep++;
 							this.RaiseNextStepSearchAreaByGps("Отправляем данные GPS на сервер");
+							CancelSearchAreaByGPS();
 						}
 						else
 						{

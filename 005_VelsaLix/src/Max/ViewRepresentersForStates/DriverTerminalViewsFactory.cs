@@ -116,6 +116,14 @@ namespace Max.ViewRepresentersForStates
                     retVal = new ViewIdle();
                     break;
 
+                case ViewType.SearchAreaByGPS:
+                    retVal = new ViewSearchAreaByGPS();
+                    break;
+
+                case ViewType.GPSMonitor:
+                    retVal = new ViewGPSMonitor();
+                    break;
+
                 case ViewType.InputView:
                     retVal = new ViewInput();
                     break;

@@ -11,7 +11,7 @@ using TaxiGlobalTypes.DriverTerminals;
 namespace Max.ViewRepresentersForStates.Views
 {
     /// <summary>
-    /// Start menu shown while the terminal is offline. Connect, Options, About and Exit are each
+    /// Start menu shown while the terminal is offline. Connect, Options, GPS, About and Exit are each
     /// forwarded to a subscriber event.
     /// </summary>
     public class ViewDisconnected : Max.Controls.TerminalContainerFormBase, IDisconnectedClientView
@@ -27,6 +27,8 @@ namespace Max.ViewRepresentersForStates.Views
         private ButtonsListItem bliAbout = new ButtonsListItem(2.ToString(), "О программе");
 
         private ButtonsListItem bliExit = new ButtonsListItem(3.ToString(), "Выйти");
+
+        private ButtonsListItem bliGPS = new ButtonsListItem(4.ToString(), "GPS");
 
         private event EventHandler onConnect;
 
@@ -117,19 +119,19 @@ namespace Max.ViewRepresentersForStates.Views
         }
 
         /// <summary>
-        /// Without a stored layout the menu starts as one column of four rows. OnResize then picks
+        /// Without a stored layout the menu starts as one column of five rows. OnResize then picks
         /// the grid from the orientation.
         /// </summary>
         protected override void AddChilds()
         {
             this.mainMenu = new ButtonsList(4, Program.taxiClientController.Options, new List<ButtonsListItem> { 
-                bliConnect, bliOptions, bliAbout, bliExit
+                bliConnect, bliOptions, bliGPS, bliAbout, bliExit
             });
 
             if (!this.mainMenu.IsStoreLayout())
             {
                 this.mainMenu.Columns = 1;
-                this.mainMenu.Rows = 4;
+                this.mainMenu.Rows = 5;
             }
             this.mainMenu.MenuItemClick += new OnMenuItemClickDelegate(mainMenu_MenuItemClick);
 
@@ -143,7 +145,7 @@ namespace Max.ViewRepresentersForStates.Views
 
 
         /// <summary>
-        /// Items are matched by reference against the four fields, and an event with no subscribers
+        /// Items are matched by reference against the five fields, and an event with no subscribers
         /// is skipped. Handler exceptions are reported here rather than reaching the menu control.
         /// </summary>
         private void mainMenu_MenuItemClick(ButtonsListItem menuItem)
@@ -170,6 +172,8 @@ namespace Max.ViewRepresentersForStates.Views
                     if (this.onOptions != null)
                         this.onOptions(this, EventArgs.Empty);
                 }
+                else if (menuItem == this.bliGPS)
+                    RaiseOnGPSEvent();
             }
             catch (Exception ex)
             {
@@ -190,7 +194,7 @@ namespace Max.ViewRepresentersForStates.Views
 
         /// <summary>
         /// The menu always fills the client area. A stored layout is kept as it is. Otherwise
-        /// landscape gets 2 columns by 2 rows, and portrait or square gets 1 column by 4 rows.
+        /// landscape gets 2 columns by 3 rows, and portrait or square gets 1 column by 5 rows.
         /// </summary>
         protected override void OnResize(EventArgs e)
         {
@@ -206,12 +210,12 @@ namespace Max.ViewRepresentersForStates.Views
                     if (this.Width > this.Height)
                     {
                         this.mainMenu.Columns = 2;
-                        this.mainMenu.Rows = 2;
+                        this.mainMenu.Rows = 3;
                     }
                     else
                     {
                         this.mainMenu.Columns = 1;
-                        this.mainMenu.Rows = 4;
+                        this.mainMenu.Rows = 5;
                     }
                 }
 
