@@ -31,10 +31,12 @@ namespace Max.ViewRepresentersForStates.Views
 		protected override void menuBar_MenuBarItemSelected(MenuBarItem barItem)
 		{
 			if (barItem == MenuBar.Items[0] && OnTurnOnOffGPS != null)
+			{
 				OnTurnOnOffGPS(this, EventArgs.Empty);
+				ShowState();
+			}
 			else if (barItem == MenuBar.Items[1])
 				WantCloseView();
-			ShowState();
 		}
 
 		public override void CloseView()

@@ -11,7 +11,7 @@ namespace Max.ViewRepresentersForStates.Views
 	public class ViewSearchAreaByGPS : CustomizingFormMessage, ISearchAreaByGPS
 	{
 		public ViewSearchAreaByGPS()
-			: base("Определение района по GPS", "", null, null)
+			: base("Район по GPS", "", null, null)
 		{
 			MenuBar.Items[1].Text = Localizer.Instance.Translate(Constants.Strings.Close);
 		}

@@ -163,6 +163,12 @@ namespace VelsaLix.Java.Packets
 			if (terminalTime != DateTime.MinValue)
 				bytes.Add(PacketUtils.CreateSubPacketDateTime(SUB_PACKET_TERMINAL_TIME, terminalTime));
 
+			if (!GeoPoint.IsEmpty(Lat, Lon))
+			{
+				bytes.Add(PacketUtils.CreateSubPacketDouble(SUB_PACKET_GPS_LAT, Lat));
+				bytes.Add(PacketUtils.CreateSubPacketDouble(SUB_PACKET_GPS_LON, Lon));
+			}
+
 			if (!MathUtils.IsZero(AvgSpeed))
 				bytes.Add(PacketUtils.CreateSubPacketDouble(SUB_PACKET_GPS_AVG_SPEED, AvgSpeed));
 
