@@ -29,8 +29,8 @@ namespace ClientTypesWM.Forms
 			list = new OwnerDrawList(-1 * GetClientZeroPoint().Y);
 			FillListItems(list);
 			list.ClickItem += OnClickListItem;
-			// Inserted at index 0 so the list sits first among the canvas children.
-			Canvas.Children.Insert(0, list);
+			// Added through VisualCollection.Add, which hands the list's Invalidate on to the form.
+			Canvas.Children.Add(list);
 		}
 
         public OwnerDrawList List
