@@ -449,13 +449,15 @@ namespace CommunicationsWM.Sockets
 
                             try
                             {
+                                // The wait ends before the answer is handed on: a dialog the answer opens
+                                // would otherwise disable the waiting notice, and a disabled form can't close.
+                                RaiseStopLongOperation();
                                 //Отсылаем пакет вверх по цепочке
                                 RaiseOnServerEvent(new CommandFromServerSocket_OnRecivedData(packetData.ToArray()));
                             }
                             finally
                             {
                                 packetData.Clear();
-                                RaiseStopLongOperation();
                             }
                         }
                     }
