@@ -28,7 +28,7 @@ namespace Tests
         public static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
         public static readonly string Root = Path.GetFullPath(Path.Combine(Bin, "..", "..", "..", ".."));
 
-        readonly Thread main;
+        Thread main;
         readonly List<string> log = new List<string>();
         int mark;
         public Exception MainError;
@@ -45,9 +45,30 @@ namespace Tests
                 "<add key=\"servers\" value=\"127.0.0.1:" + Port + "\" /><add key=\"login\" value=\"driver7\" />" +
                 "<add key=\"password\" value=\"secret\" /></appSettings></configuration>");
 
+            Environment.SetEnvironmentVariable("COREDLL_STUB_LOG", CoredllLog);
+            Start();
+        }
+
+        public static readonly string CoredllLog = Path.Combine(Bin, "coredll.log");
+        static readonly string resourcesFile = Max.Resources.ResourceStorage.FILE_NAME, tablesFile = Max.Resources.TablesStorage.FILE_NAME;
+
+        /// <summary>
+        /// Starts Program.Main, as the program's start does (Main puts the program's folder in
+        /// front of the data files' names).
+        /// </summary>
+        public void Start()
+        {
+            Max.Resources.ResourceStorage.FILE_NAME = resourcesFile;
+            Max.Resources.TablesStorage.FILE_NAME = tablesFile;
+            Program.mainForm = null;
             main = new Thread(() => { try { typeof(MainForm).Assembly.EntryPoint.Invoke(null, null); } catch (Exception e) { MainError = e; } });
             main.Start();
             Assert.True(WaitFor(() => Program.mainForm != null && Program.mainForm.IsHandleCreated, 30, false), "The main form was not made. " + MainError);
+        }
+
+        public bool Ended(int seconds)
+        {
+            return main.Join(seconds * 1000);
         }
 
         /// <summary>
