@@ -24,7 +24,7 @@ namespace DispatchServer
 @"Commands (common options: -signal=N on every packet but ping/needupdate; buttons: -left=C,C -right=C,C -middle=C -text=C|Label):
   state Connected|Disconnected [-reason=T] [-op=N]
   state CustomSelect ""Caption"" item... [-default=KEY] [-list=N] [-refresh=SEC] [-nosel] [-ind=IND]... [-op=N] [buttons]
-        item = KEY|Text or Text (key = its position, from 1); IND as for Indicators
+        item = KEY|Text[|TYPE] or Text (key = its position, from 1; TYPE 1 Yandex, 2 Exchange: icon 22004/22005); IND as for Indicators
   state CustomMessage ""Caption"" ""Message"" [-op=N] [buttons]
   state Indicators ""Caption"" IND... [-op=N] [buttons]
         IND = PreText|Value|PostText[|type 0 indicator,1 timer[|delta 0 up,1 down[|initial 0 active,1 inactive,3 disabled[|signal 0,1[|height %]]]]]
@@ -234,15 +234,15 @@ namespace DispatchServer
         }
 
         /// <summary>CustomListItem.GetBytes: LV key, order, tag, tag2, LV text, LV short text, item type.</summary>
-        static byte[][] Item(string key, string text, int order)
+        static byte[][] Item(string key, string text, int order, int type = 0)
         {
-            return new[] { LV(key), D(order), D(0), D(0), LV(text), LV(""), D(0) };
+            return new[] { LV(key), D(order), D(0), D(0), LV(text), LV(""), D(type) };
         }
 
         static byte[][] ListItem(string word, int index)
         {
-            var p = word.Split(new[] { '|' }, 2);
-            return p.Length == 2 ? Item(p[0], p[1], index) : Item(index.ToString(), word, index);
+            var p = word.Split(new[] { '|' }, 3);
+            return p.Length > 1 ? Item(p[0], p[1], index, p.Length > 2 ? int.Parse(p[2]) : 0) : Item(index.ToString(), word, index);
         }
 
         /// <summary>TerminalCounterItemInfoHolder.GetIndicatorSubPacket.</summary>

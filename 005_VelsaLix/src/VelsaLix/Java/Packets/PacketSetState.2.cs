@@ -178,7 +178,8 @@ namespace VelsaLix.Java.Packets
 					{
                         Tag = tag,
                         Tag2 = tag2,
-                        ShortStringValue = stringValue
+                        ShortStringValue = stringValue,
+                        Type = type
 					});
                     break;
 
