@@ -49,5 +49,21 @@ namespace Tests
             max.Tap("Конец смены");
             Assert.True(max.WaitFor(() => max.State == TerminalState.Disconnected));
         }
+
+        [Fact]
+        public void StringsHashResourceReconnectsWithTheHashInTheLogon()
+        {
+            string hash = Path.Combine(Path.GetTempPath(), "max-hash.bin");
+            File.WriteAllBytes(hash, new byte[] { 0, 0, 0x12, 0x34 });
+            max.LogOn();
+            max.MarkLog();
+            max.Send("resource 1 20007 1 @" + hash);
+            Assert.True(max.WaitLog("[9]=4660"));
+            // The new connection stays: the server's ping is answered.
+            max.MarkLog();
+            max.Send("ping");
+            Assert.True(max.WaitLog("<- 4095 Ping", 5));
+            Assert.Equal(TerminalState.Connected, max.State);
+        }
     }
 }

@@ -390,6 +390,10 @@ namespace CommunicationsWM.Sockets
             }
             catch (Exception ex)
             {
+                // The receive of a socket already replaced by a new connection (a reconnect while
+                // connected) ends here too; it must not reset or close the new one.
+                if (((StateObject)ar.AsyncState).workSocket != client)
+                    return;
                 ResetReadPacketInfo();
 
                 //Если отключились специально, то не нужно вызывать исключение, все равно приём закончен
