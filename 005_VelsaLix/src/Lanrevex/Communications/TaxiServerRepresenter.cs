@@ -116,9 +116,8 @@ namespace Max.Communications
                     }
             }
 
-            // The logon packet goes to the base as a silent send before the connect command
-            // itself. The connect command still falls through to the base.ExecCommand call at the
-            // end. The session id is always -1 here.
+            // The logon packet goes to the base as a silent send in place of the connect command
+            // itself, which the base does not know. The session id is always -1 here.
             if (commandForServer is CommandForServer_TaxiConnect) {
                 //внутренняя обработка
                 CommandForServer_TaxiConnect commandForServer_TaxiConnect = (CommandForServer_TaxiConnect)commandForServer;
@@ -132,6 +131,7 @@ namespace Max.Communications
                 packetLogon.LastTxtResourcesHash = Max.Resources.ResourceStorage.TryGetIntValue(TaxiGlobalTypes.DriverTerminals.TerminalResourceItemIds.TX_ID_SYSSTR_LOADED_STRINGS_HASH, 0);
 
                 base.ExecCommand(new CommandForServerSocket_SendDataSilent(packetLogon));
+                return;
             }
             base.ExecCommand(commandForServer);
         }

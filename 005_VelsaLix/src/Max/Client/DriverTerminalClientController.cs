@@ -4390,7 +4390,7 @@ namespace Max.Client
 								object objCheckInterval;
 								if (SessionParams.OptionsFromServer.TryGetValue(TerminalOptionsFromServer.PingCheckInterval, out objCheckInterval))
 								{
-									if (objCheckInterval is int)
+									if (objCheckInterval is byte)
 									{
 
 										if (Math.Abs((TerminalTimeUtils.GetCurrentTime() - LastPingTimestamp).TotalSeconds) > Convert.ToInt32(objCheckInterval))

@@ -35,8 +35,16 @@ namespace Max.ViewRepresentersForStates
             CloseConnectedView();
         }
 
-        void ConnectedView_OnExecuteCommand(TerminalCommandCodes commandCode)
+        /// <summary>
+        /// The view's commands come here through ShowView; only Exit is handled here.
+        /// </summary>
+        protected override void ProcessExecuteCommand(int idOperation, TerminalCommandCodes commandCode)
         {
+            if (commandCode != TerminalCommandCodes.CMD_Disconnected)
+            {
+                base.ProcessExecuteCommand(idOperation, commandCode);
+                return;
+            }
             try
             {
                 DriverTerminalClientController.ExecuteCommand(0, commandCode);
