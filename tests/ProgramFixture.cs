@@ -205,7 +205,7 @@ namespace Tests
         /// </summary>
         public void LogOn(TerminalState state = TerminalState.Connected)
         {
-            if (State != TerminalState.Disconnected)
+            if (State != TerminalState.Disconnected && State != TerminalState.Unknown)
                 return;
             Assert.True(WaitTop<Max.ViewRepresentersForStates.Views.ViewDisconnected>());
             Tap("Подключиться");
