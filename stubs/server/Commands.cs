@@ -38,7 +38,7 @@ namespace DispatchServer
   message ""Text"" [-caption=T] [-confirm=N] [-read=N] [-show=SEC] [-now]
   info ""Text"" [-state=N] [-sub=N,N]   current info caption (66); state number as in TerminalState (1 Connected, 17 CustomSelect...)
   update ACTION|KEY|Text... [-list=N]  custom select update (60); ACTION add, remove or update
-  list ""Caption"" item... [-list=N] [-default=KEY] [-refresh=SEC] [-state=N] [-sub=N,N] [-nocursor] [-keep] [buttons]  (64)
+  list ""Caption"" item... [-list=N] [-default=KEY] [-refresh=SEC] [-state=N] [-sub=N,N] [-nocursor] [-keep] [-table=ID|HASH]... [buttons]  (64)
   grid ""Caption"" item... (same options)  (20)
   input ""Caption"" FIELD... [-op=N] [-ok=T] [-cancel=T] [-nocancel] [-answer]   (19)
         FIELD = num|CODE|Caption[|default]  dec|..|[default]  decstr|..|max|default  str|..|max[|default]  bool|..[|0/1]
@@ -273,6 +273,11 @@ namespace DispatchServer
             var subs = Ints(o("sub", "")).ToList();
             if (subs.Count > 0) f.Bytes(10, subs.Select(x => (byte)x).ToArray());
             if (o("keep", "") != "") f.I8(22, 1); // do not close on select
+            foreach (var tb in all("table")) // [12] the rows of a table the terminal keeps (asked for by 16 if missing)
+            {
+                var p = tb.Split('|');
+                f.Sub(12, W(int.Parse(p[0])), D(p.Length > 1 ? int.Parse(p[1]) : 1));
+            }
             return f;
         }
 
