@@ -45,7 +45,7 @@ namespace DispatchServer
                 range|..|default|min|max  sel|..|default|KEY=Text,KEY=Text[|multi]  group|CODE|Caption  delim|CODE|Caption
   pricing ORDER [-confirm=T]          pricing changed (13), ORDER options as for OnOrder
   resource TYPE ID HASH TEXT|@FILE    (15) TYPE 1 text, 2 sound, 3 png; kept to answer requests (14)
-  table ID HASH ""Name"" ROW...         (17) ROW = KEY|Data[|Description[|tag[|tag2]]]; kept to answer requests (16)
+  table ID HASH ""Name"" ROW...         (17) ROW = KEY|Data[|Description[|tag[|tag2]]]; kept to answer requests (16); -nosend: only kept
   time MS                              time delta (3)
   notified                             client notified to exit (51), with the time now
   needupdate                           (75)
@@ -149,7 +149,8 @@ namespace DispatchServer
                     }
                     t.Sub(2, W(table), D(int.Parse(pos[1])), W(Encoding.UTF8.GetByteCount(pos[2])), U(pos[2]));
                     lock (Program.Tables) Program.Tables[table] = t;
-                    Send(t); return true;
+                    if (!opt.ContainsKey("nosend")) Send(t);
+                    return true;
                 case "time": Send(new Frame(3, true, signal).I64(0, long.Parse(pos[0]))); return true;
                 case "notified": Send(new Frame(51, true, signal).Time(252, DateTime.Now)); return true; // TaxiPacket terminal time
                 case "needupdate": Send(new Frame(75, taxiSignal: false)); return true;

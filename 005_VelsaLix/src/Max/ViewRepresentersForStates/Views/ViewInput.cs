@@ -25,6 +25,11 @@ namespace Max.ViewRepresentersForStates.Views
         bool needAnswer;
         List<InputValueInfo> inputValueInfos;
 
+        // Rows are selectable, so a tap on a value raises OnSelect and opens its editor.
+        public ViewInput()
+            : base(true, -1, string.Empty, null, null, string.Empty)
+        {
+        }
 
 
         #region Обработка выбора элемента для редактирования значения
