@@ -38,14 +38,14 @@ namespace DispatchServer
   message ""Text"" [-caption=T] [-confirm=N] [-read=N] [-show=SEC] [-now]
   info ""Text"" [-state=N] [-sub=N,N]   current info caption (66); state number as in TerminalState (1 Connected, 17 CustomSelect...)
   update ACTION|KEY|Text... [-list=N]  custom select update (60); ACTION add, remove or update
-  list ""Caption"" item... [-list=N] [-default=KEY] [-refresh=SEC] [-state=N] [-sub=N,N] [-nocursor] [-keep] [buttons]  (64)
+  list ""Caption"" item... [-list=N] [-default=KEY] [-refresh=SEC] [-state=N] [-sub=N,N] [-nocursor] [-keep] [-table=ID|HASH]... [buttons]  (64)
   grid ""Caption"" item... (same options)  (20)
   input ""Caption"" FIELD... [-op=N] [-ok=T] [-cancel=T] [-nocancel] [-answer]   (19)
         FIELD = num|CODE|Caption[|default]  dec|..|[default]  decstr|..|max|default  str|..|max[|default]  bool|..[|0/1]
                 range|..|default|min|max  sel|..|default|KEY=Text,KEY=Text[|multi]  group|CODE|Caption  delim|CODE|Caption
   pricing ORDER [-confirm=T]          pricing changed (13), ORDER options as for OnOrder
   resource TYPE ID HASH TEXT|@FILE    (15) TYPE 1 text, 2 sound, 3 png; kept to answer requests (14)
-  table ID HASH ""Name"" ROW...         (17) ROW = KEY|Data[|Description[|tag[|tag2]]]; kept to answer requests (16)
+  table ID HASH ""Name"" ROW...         (17) ROW = KEY|Data[|Description[|tag[|tag2]]]; kept to answer requests (16); -nosend: only kept
   time MS                              time delta (3)
   notified                             client notified to exit (51), with the time now
   needupdate                           (75)
@@ -149,7 +149,8 @@ namespace DispatchServer
                     }
                     t.Sub(2, W(table), D(int.Parse(pos[1])), W(Encoding.UTF8.GetByteCount(pos[2])), U(pos[2]));
                     lock (Program.Tables) Program.Tables[table] = t;
-                    Send(t); return true;
+                    if (!opt.ContainsKey("nosend")) Send(t);
+                    return true;
                 case "time": Send(new Frame(3, true, signal).I64(0, long.Parse(pos[0]))); return true;
                 case "notified": Send(new Frame(51, true, signal).Time(252, DateTime.Now)); return true; // TaxiPacket terminal time
                 case "needupdate": Send(new Frame(75, taxiSignal: false)); return true;
@@ -273,6 +274,11 @@ namespace DispatchServer
             var subs = Ints(o("sub", "")).ToList();
             if (subs.Count > 0) f.Bytes(10, subs.Select(x => (byte)x).ToArray());
             if (o("keep", "") != "") f.I8(22, 1); // do not close on select
+            foreach (var tb in all("table")) // [12] the rows of a table the terminal keeps (asked for by 16 if missing)
+            {
+                var p = tb.Split('|');
+                f.Sub(12, W(int.Parse(p[0])), D(p.Length > 1 ? int.Parse(p[1]) : 1));
+            }
             return f;
         }
 
