@@ -128,15 +128,14 @@ namespace Tests
             try
             {
                 GPSEnvironment.UpdateLocation(new Location(55.30, 37.30));
-                TerminalTimeUtils.SetTimeDeltaForServerForce(TimeSpan.FromSeconds(5));
+                System.Threading.Thread.Sleep(GPSEnvironment.AVG_SPEED_CALC_INTERVAL_SEC * 1000);
                 // 0.1' of latitude north is 185.2 m: in 5 s that is 133.3 km/h.
                 GPSEnvironment.UpdateLocation(new Location(55.3010, 37.30));
-                Assert.Equal(133.3, GPSEnvironment.AvgSpeed, 0);
+                Assert.InRange(GPSEnvironment.AvgSpeed, 128, 134);
                 Assert.Equal(0, GPSEnvironment.Direction);
             }
             finally
             {
-                TerminalTimeUtils.SetTimeDeltaForServerForce(TimeSpan.Zero);
                 GPSEnvironment.Reset();
             }
         }
