@@ -128,7 +128,7 @@ namespace Max.Client
                 if (timeEx > 0)
                 {
                     // With time 12.5, IncludedIntervalMinutes 5 and ForEachMinute 5, the
-                    // chargeable part is 7.5. ConsiderNextPeriod returns 15, IgnoreNextPeriod
+                    // chargeable part is 7.5. ConsiderNextPeriod returns 15, ConsiderLastPeriod
                     // returns 10, and InFact returns 12.5 via the final line.
                     if (CalcType == TaxiExchangeTypes.Pricing.TaxometerCalcType.ConsiderNextPeriod && !GlobalTypes.MathUtils.IsZero(timeEx - ForEachMinute * (int)(timeEx / ForEachMinute)))
                     { 
@@ -266,7 +266,7 @@ namespace Max.Client
             get
             {
                 // There is no included interval for idle. With Idle 7.5 and IdleForEachMinute 5,
-                // ConsiderNextPeriod gives 10, IgnoreNextPeriod gives 5, and InFact gives 7.5.
+                // ConsiderNextPeriod gives 10, ConsiderLastPeriod gives 5, and InFact gives 7.5.
                 if (CalcType == TaxiExchangeTypes.Pricing.TaxometerCalcType.ConsiderNextPeriod && !GlobalTypes.MathUtils.IsZero(Idle - IdleForEachMinute * (int)(Idle / IdleForEachMinute)))
                 {
                     return Idle - (Idle - IdleForEachMinute * (int)(Idle / IdleForEachMinute)) + IdleForEachMinute;
@@ -345,7 +345,7 @@ namespace Max.Client
         private DateTime VelocityHighEnoughTimestamp { get; set; }
 
         /// <summary>
-        /// Switches the mode only in Mix. Speed must stay beyond a threshold for longer than the
+        /// Switches the mode only in Mixed. Speed must stay beyond a threshold for longer than the
         /// matching interval before a switch happens, so a short stop or burst does not flip the
         /// mode. Idle is never entered or left here.
         /// </summary>
@@ -648,7 +648,7 @@ namespace Max.Client
 
         /// <summary>
         /// Must run before the first recalc. Otherwise lastRecalcTimestamp is DateTime.MinValue and
-        /// Time mode would add centuries. Only Mix and ByKM start in Distance mode.
+        /// Time mode would add centuries. Only Mixed and ByKM start in Distance mode.
         /// </summary>
         public void Init()
         {
