@@ -17,6 +17,10 @@
 //                        (default 0 and 1; the terminal throws without them)
 //   --cmd=CODE[|needConnect|sendToServer|phone]  an OnOrderCommandProcessingInfo entry (repeatable;
 //                        flags default 0|1|0): which order commands are sent to the server
+//   --margin=ID|TYPE|...|Name  a margin the driver may add by hand (repeatable): TYPE 0 fix |COST;
+//                        1 time, 2 distance |flag|FirstCost|FirstVal|ForEachCost|ForEach|RoundLast|RoundCost;
+//                        3 discount, 4 extra |TypeDelta|Value (PacketLogonResultSuccess, sub-packet 9)
+//   --taxometer-no-gps   UseTaxometerEvenNoGPS=1 in the logon answer
 //   --ping=SEC           send a ping every SEC seconds and put PingInterval=SEC in the logon answer
 //   --ping-check=SEC     PingCheckInterval in the logon answer
 //   --device-log         DeviceLogEnable=1 in the logon answer (else the terminal turns its log off)
@@ -58,6 +62,8 @@ namespace DispatchServer
         public int RoundType;
         public double Round = 1;
         public List<int[]> OrderCommands = new List<int[]>();
+        public List<string[]> Margins = new List<string[]>();
+        public bool TaxometerNoGps;
         public int Ping, PingCheck;
         public bool DeviceLog;
         public long? TimeDelta;
@@ -115,6 +121,8 @@ namespace DispatchServer
                         var p = val.Split('|').Select(int.Parse).ToArray();
                         S.OrderCommands.Add(new[] { p[0], p.Length > 1 ? p[1] : 0, p.Length > 2 ? p[2] : 1, p.Length > 3 ? p[3] : 0 });
                         break;
+                    case "--margin": S.Margins.Add(val.Split('|')); break;
+                    case "--taxometer-no-gps": S.TaxometerNoGps = true; break;
                     case "--ping": S.Ping = int.Parse(val); break;
                     case "--ping-check": S.PingCheck = int.Parse(val); break;
                     case "--device-log": S.DeviceLog = true; break;
@@ -338,6 +346,18 @@ namespace DispatchServer
             if (s.GpsInterval > 0) f.I32(5, s.GpsInterval);
             if (s.TimeDelta.HasValue) f.I64(6, s.TimeDelta.Value);
             foreach (var c in s.OrderCommands) f.Sub(8, Wire.B(c[0]), Wire.B(c[1]), Wire.B(c[2]), Wire.B(c[3]));
+            foreach (var m in s.Margins)
+            {
+                int type = int.Parse(m[1]);
+                var body = new List<byte[]> { Wire.D(int.Parse(m[0])), Wire.B(type) };
+                if (type == 1 || type == 2) body.Add(Wire.B(int.Parse(m[2])));
+                if (type >= 3) body.Add(Wire.B(type == 3 ? 1 : 0));
+                if (type >= 3) body.Add(Wire.B(int.Parse(m[2])));
+                for (int i = type == 1 || type == 2 ? 3 : type == 0 ? 2 : 3; i < m.Length - 1; i++) body.Add(Wire.F(Program.Num(m[i])));
+                body.Add(Wire.U(m[m.Length - 1]));
+                f.Sub(9, body.ToArray());
+            }
+            if (s.TaxometerNoGps) f.I8(10, 1);
             f.I8(13, s.RoundType).Dbl(14, s.Round);
             if (s.Ping > 0) f.I8(19, s.Ping);
             if (s.PingCheck > 0) f.I8(20, s.PingCheck);

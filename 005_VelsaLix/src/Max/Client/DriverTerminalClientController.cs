@@ -1751,6 +1751,7 @@ namespace Max.Client
 			if (!OnOrderStateInfo.order_ident.Equals(idOrder, StringComparison.CurrentCultureIgnoreCase))
 			{
 				TaxiServerRepresenter.CantMoveToOnOrderSubState(MoveOnOrderSubStateErrorCode.UnknownOrder, OnOrderStateInfo.order_ident, CurrentOnOrderSubState);
+				return;
 			}
 
 			if (CurrentOnOrderSubState == OnOrderSubState.WithClient && IsTaxometer && nextOnOrderSubState == OnOrderSubState.Complited)
@@ -1811,6 +1812,7 @@ namespace Max.Client
 					Taxometer.PriceMinimal = Convert.ToInt32(OnOrderStateInfo.MinimalCost);
 					Taxometer.BaseCost = Convert.ToInt32(GetFixMargins());
 					Taxometer.UpdateParams(onOrderStateInfo.TaxometerOptions);
+					RaiseChangeTaxometerParams(Taxometer);
 				}
 			}
 

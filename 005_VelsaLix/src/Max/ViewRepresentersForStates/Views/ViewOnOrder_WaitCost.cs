@@ -22,6 +22,17 @@ namespace Max.ViewRepresentersForStates.Views
         private int paimentMinutes;
         private int paimentMinuteCost;
 
+        public ViewOnOrder_WaitCost()
+        {
+            this.List.Items.Add(new OwnerDrawListItem_Indicator("0", new VelsaLix.Terminals.TerminalCounterItemInfo("Всего за ожидание (руб)", 0, string.Empty,
+                VelsaLix.Terminals.IndicatorInitialStateType.Inactiv) { Type = VelsaLix.Terminals.TerminalCounterItemInfoType.Indicator }, this.List.Items));
+            this.List.Items.Add(new OwnerDrawListItem_NamedValue("1", "Всего минут ожидания", string.Empty));
+            this.List.Items.Add(new OwnerDrawListItem_NamedValue("2", "Из них бесплатно", string.Empty));
+            this.List.Items.Add(new OwnerDrawListItem_NamedValue("3", "Из них платно", string.Empty));
+            AddButtonTexts(new Dictionary<TaxiGlobalTypes.Terminals.TerminalCommandCodes, string> { { TaxiGlobalTypes.Terminals.TerminalCommandCodes.CMD_CANCEL, "Закрыть" } });
+            AddCommands(CombineLeftAndRightCommands(new List<TaxiGlobalTypes.Terminals.TerminalCommandCodes> { TaxiGlobalTypes.Terminals.TerminalCommandCodes.CMD_CANCEL }, null));
+        }
+
         #region IWaitCostClientView Members
         /// <summary>
         /// Всего за ожидание

@@ -12,6 +12,13 @@ namespace Max.ViewRepresentersForStates.Views
 {
 	public class ViewSelector : CustomizingForm, ISelector
 	{
+		public ViewSelector()
+		{
+			AddCommands(CombineLeftAndRightCommands(new List<TaxiGlobalTypes.Terminals.TerminalCommandCodes> { TaxiGlobalTypes.Terminals.TerminalCommandCodes.SPECIAL_COMMAND_SELECT },
+				new List<TaxiGlobalTypes.Terminals.TerminalCommandCodes> { TaxiGlobalTypes.Terminals.TerminalCommandCodes.SPECIAL_COMMAND_CLOSE }));
+			((OwnerDrawList)ContainerElement).OnSelect += ViewSelector_OnSelect;
+		}
+
 		protected override void ProcessMenuCommand(int idOperation, CommandItem command)
 		{
 			if (command.IdAsInt == 7)
