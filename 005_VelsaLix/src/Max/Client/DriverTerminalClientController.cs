@@ -1813,6 +1813,7 @@ namespace Max.Client
 					Taxometer.BaseCost = Convert.ToInt32(GetFixMargins());
 					Taxometer.UpdateParams(onOrderStateInfo.TaxometerOptions);
 					RaiseChangeTaxometerParams(Taxometer);
+					Taxometer.UpdateExteralInfo();
 				}
 			}
 

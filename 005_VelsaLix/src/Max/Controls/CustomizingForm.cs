@@ -342,11 +342,11 @@ namespace Max.Controls
 		}
 
 		/// <summary>
-		/// CMD_CANCEL closes the view here and is never raised as a command event.
+		/// CMD_CANCEL and SPECIAL_COMMAND_CLOSE close the view here and are never raised as command events.
 		/// </summary>
 		protected virtual void ProcessMenuCommand(int idOperation, CommandItem command)
 		{
-			if (command.IdAsInt == (int)TerminalCommandCodes.CMD_CANCEL)
+			if (command.IdAsInt == (int)TerminalCommandCodes.CMD_CANCEL || command.IdAsInt == (int)TerminalCommandCodes.SPECIAL_COMMAND_CLOSE)
 				WantCloseView();
 			else
 				RaiseExecuteCommandEvent(idOperation, (TerminalCommandCodes)command.IdAsInt);

@@ -120,6 +120,15 @@ namespace Max.ViewRepresentersForStates.Views
             Invalidate();
         }
 
+        /// <summary>
+        /// CMD_CANCEL ("Продолжить" after "Стоянка") goes to the representer like every other
+        /// command: it ends the idle there and does not close this view.
+        /// </summary>
+        protected override void ProcessMenuCommand(int idOperation, CommandItem command)
+        {
+            RaiseExecuteCommandEvent(idOperation, (TerminalCommandCodes)command.IdAsInt);
+        }
+
         public void ChangeTaxometerOptions(TaxometerOptionsOnTerminal taxometerOptions)
         {
             this.Taxometer.TaxometerParams = taxometerOptions;
