@@ -12,8 +12,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 13 to 18: an order taken through its sub-states against the stand-in, the taxometer,
-    /// pricing changes, the completed order's extras and manual cost, the journal and the alert.
+    /// Jobs 13, 14 and 18 against the stand-in: the server's forced sub-states, the taxometer's
+    /// fare rule and the alert.
     /// </summary>
     [Collection("Program")]
     public class OnOrderTests : IDisposable
