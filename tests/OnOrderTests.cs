@@ -12,8 +12,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 13, 14 and 18 against the stand-in: the server's forced sub-states, the taxometer's
-    /// fare rule and the alert.
+    /// Jobs 13, 14, 17 and 18 against the stand-in: the server's forced sub-states, the taxometer's
+    /// fare rule, the journal's acknowledgement and the alert.
     /// </summary>
     [Collection("Program")]
     public class OnOrderTests : IDisposable
@@ -59,6 +59,14 @@ namespace Tests
 
             Assert.True(max.WaitFor(() => SubState == OnOrderSubState.HasLeft));
             Assert.True(max.WaitTop<ViewIndicators>());
+        }
+
+        [Fact]
+        public void JournalStepsAreSentAndOnceTheServerAcknowledgesThemNoneIsLeftUnsent()
+        {
+            TakeOrder("o:17", 1);
+            Assert.True(max.WaitLog("sOrderJournalPartRecived"));
+            Assert.True(max.WaitFor(() => OrderJournal.GetUnsendData() == null, onUi: false));
         }
 
         [Fact]
