@@ -42,11 +42,9 @@ namespace Tests
             max.LogOff();
             max.LogOn();
             Assert.True(max.WaitTop<ViewConnected>());
-            System.Threading.Thread.Sleep(1100); // a command within a second of the last one is dropped
             max.MarkLog();
             max.Tap("Баланс");
             Assert.True(max.WaitLog("cSelectedCommandCode (15 bytes) [255]=0 [0]=" + (int)TaxiGlobalTypes.Terminals.TerminalCommandCodes.CMD_ASK_BALANCE));
-            System.Threading.Thread.Sleep(1100);
             max.Tap("Выйти");
             Assert.True(max.WaitLog("terminal disconnected"));
             Assert.True(max.WaitFor(() => max.State == TerminalState.Disconnected));

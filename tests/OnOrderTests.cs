@@ -1,5 +1,8 @@
 using System;
+using ClientTypesWM.BaseControls;
+using ClientTypesWM.Forms;
 using GlobalTypesWM;
+using Max.Controls;
 using Max.Client;
 using Max.ViewRepresentersForStates.Views;
 using RepositoryApp.RoundRules;
@@ -12,8 +15,9 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 13, 14, 17 and 18 against the stand-in: the server's forced sub-states, the taxometer's
-    /// fare rule, the journal's acknowledgement and the alert.
+    /// Jobs 13 to 18 against the stand-in: sub-states by the driver's buttons and forced by the
+    /// server, the taxometer's idle toggle and fare rule, a pricing change, extras and the manual
+    /// cost floor, the journal's acknowledgement and the alert.
     /// </summary>
     [Collection("Program")]
     public class OnOrderTests : IDisposable
@@ -62,12 +66,102 @@ namespace Tests
         }
 
         [Fact]
+        public void DriverTakesTheOrderThroughItsSubStatesAndEachCommandGoesToTheServer()
+        {
+            TakeOrder("o:13", 1);
+            foreach (var step in new[] { ("Выехал", 13, OnOrderSubState.HasLeft), ("Подъехал", 16, OnOrderSubState.Waiting),
+                ("С клиентом", 17, OnOrderSubState.WithClient), ("Заказ завершен", 18, OnOrderSubState.Complited) })
+            {
+                Press(step.Item1);
+                Assert.True(max.WaitFor(() => SubState == step.Item3), step.Item1);
+                Assert.True(max.WaitLog("cSelectedCommandCode (23 bytes) [255]=0 [0]=" + step.Item2 + " "), step.Item1);
+            }
+        }
+
+        [Fact]
+        public void StopPutsTheTaxometerIntoIdleAndContinueBringsItBack()
+        {
+            TakeOrder("o:14", 4, Tariff);
+            Assert.True(max.WaitTop<ViewTaxometer>());
+            var mode = max.Controller.Taxometer.CurrentIntervalType;
+
+            Menu<ViewTaxometer>("Остановка");
+            Assert.True(max.WaitFor(() => max.Controller.Taxometer.CurrentIntervalType == TaxometerIntervalType.Idle));
+            Press("Продолжить");
+
+            Assert.True(max.WaitFor(() => max.Controller.Taxometer.CurrentIntervalType == mode));
+        }
+
+        [Fact]
+        public void PricingChangeIsAnnouncedAndItsMinimalFareApplied()
+        {
+            TakeOrder("o:15", 4, Tariff);
+            Assert.True(max.WaitTop<ViewTaxometer>());
+
+            max.Send("pricing -id=o:15 -sub=4 -min=400" + Tariff);
+
+            Assert.True(max.WaitFor(() => max.Controller.TotalCost == 400));
+            Assert.True(max.WaitFor(() => ShownText.Contains("Оператором изменена стоимость заказа")));
+            max.Tap("Закрыть");
+            Press("Заказ завершен");
+            Assert.True(max.WaitTop<ViewCompliteOrderInfo>());
+        }
+
+        [Fact]
+        public void ExtraRaisesTheFareAndAManualCostBelowTheMinimumIsRefused()
+        {
+            TakeOrder("o:16", 4, " -fix");
+            Press("Заказ завершен");
+            Assert.True(max.WaitTop<ViewCompliteOrderInfo>());
+            double cost = max.Controller.TotalCost;
+
+            Menu<ViewSelector>("Добавить наценку", () => { max.Key(System.Windows.Forms.Keys.Down); max.Tap("Выбрать"); });
+            Assert.True(max.WaitFor(() => max.Controller.TotalCost == cost + 50));
+            Menu<ViewQueryInput>("Задать стоимость вручную", () => { max.Ui(() => ((ViewQueryInput)max.Top).EditingText = "100"); max.Tap("OK"); });
+
+            Assert.True(max.WaitFor(() => ShownText.Contains("не может быть меньше 200")));
+            Assert.Equal(cost + 50, max.Controller.TotalCost);
+            max.Tap("Закрыть");
+        }
+
+        [Fact]
         public void JournalStepsAreSentAndOnceTheServerAcknowledgesThemNoneIsLeftUnsent()
         {
             TakeOrder("o:17", 1);
             Assert.True(max.WaitLog("sOrderJournalPartRecived"));
             Assert.True(max.WaitFor(() => OrderJournal.GetUnsendData() == null, onUi: false));
         }
+
+        void Press(string caption)
+        {
+            max.MarkLog();
+            max.Tap(caption);
+        }
+
+        const string Tariff = " -tax.min=5 -tax.permin=1 -tax.km=20 -tax.perkm=1 -tax.idle=3 -tax.peridle=1 -tax.roundmin=1 -tax.roundkm=0.1 -tax.roundprice=1";
+
+        /// <summary>
+        /// Runs open, which waits on a modal view of type T, and while T is on top runs onView on it.
+        /// </summary>
+        void Modal<T>(Action open, Action onView)
+        {
+            var opened = System.Threading.Tasks.Task.Run(open);
+            Assert.True(max.WaitFor(() => max.Top is T), typeof(T).Name);
+            System.Threading.Thread.Sleep(500); // laid out
+            onView();
+            Assert.True(opened.Wait(15000), typeof(T).Name + " still open");
+        }
+
+        void Menu<T>(string item, Action onView = null)
+        {
+            Modal<ButtonsMenuForm>(() => Press("Дополнительно"), () =>
+            {
+                if (onView == null) max.Tap(item);
+                else Modal<T>(() => max.Tap(item), onView);
+            });
+        }
+
+        string ShownText { get { return max.Ui(() => max.Top is CustomizingFormMessage ? ((OwnerDrawList)((CustomizingFormMessage)max.Top).ContainerElement).Items[0].Text : ""); } }
 
         [Fact]
         public void AlertIsSentAndTheServersAnswerSetsTheTitleBarState()

@@ -140,6 +140,10 @@ namespace Tests
         /// </summary>
         public void Tap(string caption)
         {
+            // The terminal drops a command within a second of the last one.
+            TimeSpan wait = Max.Controls.CustomizingForm.lastProcessCommandTimestamp.AddMilliseconds(GlobalTypesWM.TerminalTimeUtils.COMMANDS_TIMEOUT_MILLISEC + 100) - GlobalTypesWM.TerminalTimeUtils.GetCurrentTime();
+            if (wait > TimeSpan.Zero)
+                Thread.Sleep(wait);
             Ui(() =>
             {
                 UIForm form = TopForm;
