@@ -16,7 +16,7 @@ namespace Tests
 {
     /// <summary>
     /// Jobs 13 to 18 against the stand-in: sub-states by the driver's buttons and forced by the
-    /// server, the taxometer's idle toggle and fare rule, a pricing change, extras and the manual
+    /// server, paid waiting, the taxometer's idle toggle and fare rule, a pricing change, extras and the manual
     /// cost floor, the journal's acknowledgement and the alert.
     /// </summary>
     [Collection("Program")]
@@ -76,6 +76,20 @@ namespace Tests
                 Assert.True(max.WaitFor(() => SubState == step.Item3), step.Item1);
                 Assert.True(max.WaitLog("cSelectedCommandCode (23 bytes) [255]=0 [0]=" + step.Item2 + " "), step.Item1);
             }
+        }
+
+        [Fact]
+        public void ArrivalLateByMoreThanTheFreeWaitIsChargedAsPaidWaitingWhenTheClientIsIn()
+        {
+            // Notified 4.5 minutes after the arrival time, with no free minutes: 5 paid minutes at 10.
+            TakeOrder("o:19", 3, " -arrive=-4.5 -wait=10|1|0|0");
+            max.Send("notified");
+            Assert.True(max.WaitFor(() => max.Controller.ArriveDelta.TotalMinutes < -4, onUi: false));
+
+            Press("С клиентом");
+
+            Assert.True(max.WaitTop<ViewOnOrder_WaitCost>());
+            Assert.Equal(50, OrderJournal.WaitCost);
         }
 
         [Fact]

@@ -140,8 +140,9 @@ namespace Tests
         /// </summary>
         public void Tap(string caption)
         {
-            // The terminal drops a command within a second of the last one.
-            TimeSpan wait = Max.Controls.CustomizingForm.lastProcessCommandTimestamp.AddMilliseconds(GlobalTypesWM.TerminalTimeUtils.COMMANDS_TIMEOUT_MILLISEC + 100) - GlobalTypesWM.TerminalTimeUtils.GetCurrentTime();
+            // The terminal drops a command within a second of the last one, on a form or in the controller.
+            DateTime last = new[] { Max.Controls.CustomizingForm.lastProcessCommandTimestamp, DriverTerminalClientController.lastProcessCommandTimestamp }.Max();
+            TimeSpan wait = last.AddMilliseconds(GlobalTypesWM.TerminalTimeUtils.COMMANDS_TIMEOUT_MILLISEC + 100) - GlobalTypesWM.TerminalTimeUtils.GetCurrentTime();
             if (wait > TimeSpan.Zero)
                 Thread.Sleep(wait);
             Ui(() =>
