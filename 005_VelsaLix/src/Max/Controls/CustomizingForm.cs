@@ -126,16 +126,6 @@ namespace Max.Controls
 							ProcessMenuCommand(0, Commands[1]);
 							return true;
 						}
-						else if (id1 == (int)TerminalCommandCodes.SPECIAL_COMMAND_CLOSE)
-						{
-							ProcessMenuCommand(0, Commands[0]);
-							return true;
-						}
-						else if (id2 == (int)TerminalCommandCodes.SPECIAL_COMMAND_CLOSE)
-						{
-							ProcessMenuCommand(0, Commands[1]);
-							return true;
-						}
 					}
 				}
 
