@@ -13,8 +13,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 2 and 3 (options pages, about) from the Disconnected screen; job 4 (exit) ends
-    /// Program.Main, which the other tests share, so it is checked by hand only.
+    /// Jobs 2 and 3 (options pages, about) from the Disconnected screen; job 4 (exit) is in
+    /// StartTests.
     /// </summary>
     [Collection("Program")]
     public class OptionsTests
@@ -46,6 +46,30 @@ namespace Tests
             Assert.Contains("key=\"INTERFACE_BUTTON_FONT_SIZE\" value=\"12\"", Mto);
             Assert.Equal(11, StyleProvider.TitleFontSize);
             max.Tap("Назад");
+        }
+
+        [Fact]
+        public void ThemePageAppliesTheSchemeTappedOn()
+        {
+            try
+            {
+                max.Tap("Настройки");
+                max.Tap("Тема");
+                Assert.True(max.WaitTop<OptionsColorScheme>());
+                var page = (OptionsColorScheme)max.Top;
+                max.Tap("Ночь");
+                Assert.True(max.WaitFor(() => page.CurrentColorSchemeId == (int)Style.Night && page.List.Items[1].ItemState == DrawItemState.Selected));
+                max.Tap("Применить");
+                Assert.True(max.WaitTop<Options>());
+                Assert.Contains("key=\"COLOR_SCHEME\" value=\"1\"", Mto);
+                Assert.IsType(TerminalColorSchemes.GetStyleProvider(Style.Night).GetType(), StyleProvider.Instance);
+                max.Tap("Назад");
+            }
+            finally
+            {
+                max.Controller.Options.SetValue("color_scheme", 0, true);
+                StyleProvider.Instance = TerminalColorSchemes.GetStyleProvider(Style.Default);
+            }
         }
 
         [Fact]

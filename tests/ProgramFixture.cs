@@ -100,9 +100,15 @@ namespace Tests
             return (T)Program.mainForm.Invoke(func);
         }
 
+        /// <summary>
+        /// Runs the action on the program's thread; a program that does not get to it within a
+        /// minute fails the test instead of blocking the run.
+        /// </summary>
         public void Ui(Action action)
         {
-            Program.mainForm.Invoke(action);
+            IAsyncResult call = Program.mainForm.BeginInvoke(action);
+            Assert.True(call.AsyncWaitHandle.WaitOne(60000), "The program does not answer");
+            Program.mainForm.EndInvoke(call);
         }
 
         /// <summary>
@@ -136,7 +142,7 @@ namespace Tests
 
         /// <summary>
         /// Taps the button with this caption on the form on top, as a finger would: a soft key
-        /// of the menu bar by its key, a button of a list at its middle.
+        /// of the menu bar by its key, a button or a row of a list at its middle.
         /// </summary>
         public void Tap(string caption)
         {
@@ -160,6 +166,21 @@ namespace Tests
                             if (bar.Items[i].Text == caption && (i == 0 || i == bar.MenuItemsOnScreen - 1))
                             {
                                 Call(form, "OnKeyDown", new KeyEventArgs(i == 0 ? Keys.F1 : Keys.F2));
+                                return;
+                            }
+                        }
+                    }
+                    var rows = element as OwnerDrawList;
+                    if (rows != null && rows.Visible)
+                    {
+                        foreach (OwnerDrawListItem item in rows.Items)
+                        {
+                            seen.Add(item.Text);
+                            if (item.Text == caption)
+                            {
+                                var at = new MouseEventArgs(MouseButtons.Left, 1, item.Rect.Left + item.Rect.Width / 2, item.Rect.Top + item.Rect.Height / 2, 0);
+                                Call(form, "OnMouseDown", at);
+                                Call(form, "OnMouseUp", at);
                                 return;
                             }
                         }

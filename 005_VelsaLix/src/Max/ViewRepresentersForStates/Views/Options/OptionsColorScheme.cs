@@ -35,6 +35,10 @@ namespace Max.ViewRepresentersForStates.Views.Options
 		/// Прошлый вариант текущей цветовой схемы
 		/// </summary>
 		int lastUsedStyle;
+		/// <summary>
+		/// Цветовая схема, применённая последней
+		/// </summary>
+		Style? lastAppliedStyle;
 		#endregion Private fields
 
 		#region Overrides
@@ -60,8 +64,12 @@ namespace Max.ViewRepresentersForStates.Views.Options
 
 		protected override void ApplyCurrentColorScheme()
 		{
-			//Присваиваем и применяем цветовые схемы
-			this.AppyColorScheme(TerminalColorSchemes.GetStyleProvider(style));
+			//Присваиваем и применяем цветовые схемы, если выбранная схема изменилась с прошлого применения
+			if (lastAppliedStyle != style)
+			{
+				lastAppliedStyle = style;
+				this.AppyColorScheme(TerminalColorSchemes.GetStyleProvider(style));
+			}
 		}
 		#endregion Overrides
 
