@@ -6,6 +6,7 @@ using ClientTypesWM;
 using ClientTypesWM.BaseControls;
 using ClientTypesWM.BaseControls.List;
 using ClientTypesWM.Forms;
+using Microsoft.Drawing;
 using Xunit;
 
 namespace Tests
@@ -161,6 +162,21 @@ namespace Tests
                             lowest = y;
                         }
                 Assert.True(lowest > 3 * block.FontSize * 2, "text was not wrapped onto several lines");
+            }
+        }
+
+        [Fact]
+        public void TextIsMeasuredBrokenBetweenWordsOnlySoAWordWiderThanTheRectangleKeepsItsWidth()
+        {
+            using (var bitmap = new Bitmap(10, 10))
+            using (Graphics g = Graphics.FromImage(bitmap))
+            using (var font = new Font(FontFamily.GenericSansSerif, 40))
+            {
+                int word = (int)Math.Ceiling(g.MeasureString("88:88", font).Width);
+                Rectangle line = g.TextHeightForWidth("88", new Rectangle(0, 0, word, 500), font);
+                Rectangle measured = g.TextHeightForWidth("88:88", new Rectangle(3, 4, word / 2, 500), font);
+                Assert.Equal(new Rectangle(3, 4, word, line.Height), measured);
+                Assert.InRange(g.TextHeightForWidth("88 88", new Rectangle(0, 0, line.Width + 5, 500), font).Height, 2 * line.Height - 2, 2 * line.Height + 2);
             }
         }
 

@@ -55,6 +55,18 @@ namespace Tests
         }
 
         [Fact]
+        public void IndicatorsScreenClosedByTheDriverLetsTheNextStateShow()
+        {
+            max.LogOn();
+            max.Send("state Indicators \"Баланс\" \"Баланс, руб: |1250|\" -left=22 -right=7 -text=22|Обновить");
+            Assert.True(max.WaitTop<ViewIndicators>());
+            Assert.True(Tap("Закрыть", () => !(max.Top is ViewIndicators)));
+            max.Send("info \"Смена 3\" -state=22");
+            max.Send("state Connected");
+            Assert.True(max.WaitTop<ViewConnected>(30));
+        }
+
+        [Fact]
         public void PopUpListOfAMissingTableIsAskedForKeptAndChosen()
         {
             max.LogOn();

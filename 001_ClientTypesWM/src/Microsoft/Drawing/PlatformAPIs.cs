@@ -12,11 +12,15 @@ namespace Microsoft.Drawing
     public static class PlatformAPIs
     {
         /// <summary>
-        /// Размер текста, перенесённого по словам в ширину rect. Положение - левый верхний угол rect
+        /// Размер текста, перенесённого по словам в ширину rect. Положение - левый верхний угол rect.
+        /// Строки переносятся только между словами: слово шире rect сохраняет свою ширину
         /// </summary>
         public static Rectangle TextHeightForWidth(this Graphics graphics, string text, Rectangle rect, Font font)
         {
-            SizeF size = graphics.MeasureString(text ?? string.Empty, font, Math.Max(1, rect.Width));
+            int width = Math.Max(1, rect.Width);
+            foreach (string word in (text ?? string.Empty).Split(' ', '\t', '\r', '\n'))
+                width = Math.Max(width, (int)Math.Ceiling(graphics.MeasureString(word, font).Width));
+            SizeF size = graphics.MeasureString(text ?? string.Empty, font, width);
             return new Rectangle(rect.Left, rect.Top, (int)Math.Ceiling(size.Width), (int)Math.Ceiling(size.Height));
         }
 

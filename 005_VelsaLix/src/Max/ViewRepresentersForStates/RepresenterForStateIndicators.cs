@@ -35,7 +35,8 @@ namespace Max.ViewRepresentersForStates
 
         public override void Dispose()
         {
-            this.IndicatorsView.DisposeView();
+            if (this.IndicatorsView != null)
+                this.IndicatorsView.DisposeView();
             base.Dispose();
         }
 
@@ -49,7 +50,8 @@ namespace Max.ViewRepresentersForStates
         /// </summary>
         public override void UpdateCurrentInfo(string info, List<byte> subStates)
         {
-            IndicatorsView.GlobalCaption = info;
+            if (IndicatorsView != null)
+                IndicatorsView.GlobalCaption = info;
         }
     }
 }
