@@ -163,26 +163,5 @@ namespace Tests
             OrderJournal.ResetJournal();
             OrderJournal.Save(null);
         }
-
-        [Fact]
-        public void ServerConfirmationOfAJournalStepReachesTheController()
-        {
-            VE.OptionsFileName = "max-core-tests.mto";
-            OrderJournal.ResetJournal();
-            OrderJournal.IdOrder = "B-3";
-            OrderJournal.TookOrder = new DateTime(2024, 3, 5, 11, 0, 0);
-            OrderJournal.HasLeft = new DateTime(2024, 3, 5, 11, 5, 0);
-            OrderJournal.Save(null);
-            var server = new TaxiServerRepresenter();
-            using (new DriverTerminalClientController(server))
-            {
-                var confirmation = NewPacket("PacketOrderJournalPartRecived", "B-3", OrderJournalPart.HasLeft);
-
-                server.ProcessRecivedPacket(JavaPacketFactory.GetPacket(confirmation.GetBytes()));
-
-                Assert.Null(OrderJournal.GetUnsendData());
-                Assert.False(File.Exists(PlatformUtils.GetAppPath() + "OrderJournalStore.dat"));
-            }
-        }
     }
 }

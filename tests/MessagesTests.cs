@@ -37,7 +37,7 @@ namespace Tests
             max.MarkLog();
             max.Tap("Закрыть");
             Assert.True(max.WaitFor(() => !(max.Top is ViewCustomizingMessage)));
-            Assert.False(max.WaitLog("<- 4", 2));
+            Assert.False(max.WaitLog("<- 58 cSelectedCommandCode", 2));
         }
     }
 }

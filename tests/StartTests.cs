@@ -21,9 +21,8 @@ namespace Tests
         [Fact]
         public void ProgramStartsOnTheDisconnectedScreenWithItsOptions()
         {
-            Assert.True(max.WaitFor(() => Program.statesController.CurrentState == TerminalState.Disconnected || max.State != TerminalState.Unknown));
-            if (max.State != TerminalState.Disconnected)
-                return;
+            Assert.True(max.WaitFor(() => max.State != TerminalState.Unknown));
+            max.LogOff();
             Assert.True(max.WaitTop<ViewDisconnected>(), "No Disconnected screen on top");
             Assert.True(max.Ui(() => Program.mainForm.Visible && max.Top.Bounds == Screen.PrimaryScreen.Bounds));
             Assert.Equal("127.0.0.1:" + max.Port, max.Controller.Options.GetValue_String("servers", null));
