@@ -178,9 +178,7 @@ namespace Tests
                             seen.Add(item.Text);
                             if (item.Text == caption)
                             {
-                                var at = new MouseEventArgs(MouseButtons.Left, 1, item.Rect.Left + item.Rect.Width / 2, item.Rect.Top + item.Rect.Height / 2, 0);
-                                Call(form, "OnMouseDown", at);
-                                Call(form, "OnMouseUp", at);
+                                Press(form, item.Rect.Left + item.Rect.Width / 2, item.Rect.Top + item.Rect.Height / 2);
                                 return;
                             }
                         }
@@ -193,9 +191,7 @@ namespace Tests
                             seen.Add(item.Text);
                             if (item.Text == caption)
                             {
-                                var at = new MouseEventArgs(MouseButtons.Left, 1, item.Left + item.Width / 2, item.Top + item.Height / 2, 0);
-                                Call(form, "OnMouseDown", at);
-                                Call(form, "OnMouseUp", at);
+                                Press(form, item.Left + item.Width / 2, item.Top + item.Height / 2);
                                 Call(form, "OnClick", EventArgs.Empty);
                                 return;
                             }
@@ -204,6 +200,13 @@ namespace Tests
                 }
                 throw new InvalidOperationException(string.Format("No \"{0}\" on {1}: {2}", caption, form.GetType().Name, string.Join(", ", seen)));
             });
+        }
+
+        static void Press(UIForm form, int x, int y)
+        {
+            var at = new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
+            Call(form, "OnMouseDown", at);
+            Call(form, "OnMouseUp", at);
         }
 
         public void Key(Keys key)

@@ -17,10 +17,11 @@ namespace Microsoft.Drawing
         /// </summary>
         public static Rectangle TextHeightForWidth(this Graphics graphics, string text, Rectangle rect, Font font)
         {
+            text = text ?? string.Empty;
             int width = Math.Max(1, rect.Width);
-            foreach (string word in (text ?? string.Empty).Split(' ', '\t', '\r', '\n'))
+            foreach (string word in text.Split(' ', '\t', '\r', '\n'))
                 width = Math.Max(width, (int)Math.Ceiling(graphics.MeasureString(word, font).Width));
-            SizeF size = graphics.MeasureString(text ?? string.Empty, font, width);
+            SizeF size = graphics.MeasureString(text, font, width);
             return new Rectangle(rect.Left, rect.Top, (int)Math.Ceiling(size.Width), (int)Math.Ceiling(size.Height));
         }
 
