@@ -59,8 +59,8 @@ namespace ClientTypesWM.BaseControls
             foreach (var item in items)
             {
                 item.Left = left;
-                item.Top += prevH;
-                prevH = item.Height;
+                item.Top = prevH;
+                prevH += item.Height;
             }
         }
     }
