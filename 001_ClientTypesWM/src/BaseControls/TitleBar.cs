@@ -82,6 +82,7 @@ namespace ClientTypesWM.BaseControls
 					// Text repeated three times so a scrolling window can slide past the end
 					// without wrapping the index; example: "AB" becomes "AB AB AB".
 					tripleText = String.Format("{0} {0} {0}", text);
+					lastUsedTextOffset = 0;
 				}
 			}
 		}
@@ -232,6 +233,8 @@ namespace ClientTypesWM.BaseControls
 						textRect = Rectangle.Empty;
 						OnInvalidate(this);
 					}
+					else if (!textRect.IsEmpty && totalCaptionLength > textRect.Width)
+						OnInvalidate(this);
 				}
 				finally
 				{
