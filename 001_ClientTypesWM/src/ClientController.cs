@@ -27,9 +27,8 @@ namespace ClientTypesWM
             TestParams.ArgNotNull(new object[] { server });
             this.Server = server;
             this.Options = new GlobalTypesWM.Options.TerminalOptions(optionsFileName);
-            // The controller subscribes to four server events and never detaches them; Dispose
-            // only drops the reference, so the server can still keep this controller alive and
-            // call its handlers.
+            // The controller subscribes to four server events; Dispose detaches them before
+            // dropping the reference.
             this.Server.OnReciveCommandError += new ExceptionEventHandler(this.Server_OnReciveCommandError);
             this.Server.OnSendCommandError += new ExceptionEventHandler(this.Server_OnSendCommandError);
             this.Server.OnStartLongOperation += new System.EventHandler(this.server_OnStartLongOperation);
@@ -428,10 +427,14 @@ namespace ClientTypesWM
         {
             try
             {
-                // Only the reference is cleared. The server object itself is not disposed or
-                // disconnected here.
+                // The handlers are detached and the reference is cleared. The server object itself
+                // is not disposed or disconnected here.
                 if (this.Server != null)
                 {
+                    this.Server.OnReciveCommandError -= new ExceptionEventHandler(this.Server_OnReciveCommandError);
+                    this.Server.OnSendCommandError -= new ExceptionEventHandler(this.Server_OnSendCommandError);
+                    this.Server.OnStartLongOperation -= new System.EventHandler(this.server_OnStartLongOperation);
+                    this.Server.OnStopLongOperation -= new System.EventHandler(this.server_OnStopLongOperation);
                     this.Server = null;
                 }
 
