@@ -26,7 +26,7 @@ namespace ClientTypesWM.Forms
         /// <summary>
         /// Англ. буквы
         /// </summary>
-        EnLetters = 0x03,
+        EnLetters = 0x04,
 
         // Те же наборы под другими именами
         NONE = None,
