@@ -190,7 +190,7 @@ namespace Communications.Sockets.Packets
                 return null;
             }
             // получаем длину подпакета
-            int length = PacketUtils.getWord(data, offset + 2);
+            int length = (ushort)PacketUtils.getWord(data, offset + 2);
             // If the declared body goes past the end, null is returned; for example, at offset 0
             // with length 10, 14 bytes are required.
             if (offset + 2 + 2 + length > data.Length)
@@ -674,7 +674,7 @@ namespace Communications.Sockets.Packets
         /// <returns>массив байт</returns>
         public static byte[] GetDateTime(DateTime dateTime)
         {
-            return BitConverter.GetBytes(Convert.ToDouble(dateTime));
+            return BitConverter.GetBytes(dateTime.ToOADate());
         }
 
         /// <summary>
@@ -708,7 +708,7 @@ namespace Communications.Sockets.Packets
         {
             // The string length comes from the sub-packet's own length field and is counted in
             // UTF-8 bytes.
-            return getString(subPacketData, PacketContent.OFFSET_SUBPACKET_STRINGDATA, getWord(subPacketData, PacketContent.OFFSET_SUBPACKET_LENGTH));
+            return getString(subPacketData, PacketContent.OFFSET_SUBPACKET_STRINGDATA, (ushort)getWord(subPacketData, PacketContent.OFFSET_SUBPACKET_LENGTH));
         }
 
         /// <summary>
@@ -781,9 +781,8 @@ namespace Communications.Sockets.Packets
         /// <returns>Значение byte.</returns>
         public static byte[] ExtractBytes(byte[] subPacketData)
         {
-            // A length field above 32767 is read as negative, and the array allocation then
-            // throws.
-            byte[] data = new byte[getWord(subPacketData, PacketContent.OFFSET_SUBPACKET_LENGTH)];
+            // The length field is unsigned, so lengths above 32767 are read whole.
+            byte[] data = new byte[(ushort)getWord(subPacketData, PacketContent.OFFSET_SUBPACKET_LENGTH)];
             for (int i = 0; i < data.Length; i++)
             {
                 data[i] = subPacketData[PacketContent.OFFSET_SUBPACKET_DATA + i];
