@@ -98,7 +98,7 @@ namespace CommunicationsWM.Sockets
                                 RaiseStartLongOperation();
                             Send(c.Data);
                             if (commandForServer is ICommandResultCallBack)
-                                ((ICommandResultCallBack)commandForServer).ExecuteResult(true);
+                                ((ICommandResultCallBack)commandForServer).ExecuteResult(client != null);
                         }
                         return;
                     }
@@ -386,6 +386,17 @@ namespace CommunicationsWM.Sockets
                 else
                 {
                     receiveDone.Set();
+                    // A replaced socket's end of stream must not close the new connection.
+                    if (client != this.client)
+                        return;
+                    ResetReadPacketInfo();
+
+                    //Сервер закрыл соединение
+                    if (!isDisconnecting)
+                    {
+                        Disconnect();
+                        ProcessReciveSocketException(new Exception("Сервер закрыл соединение"));
+                    }
                 }
             }
             catch (Exception ex)
@@ -679,7 +690,7 @@ namespace CommunicationsWM.Sockets
             connectionInfo.uMsg = 0;
             connectionInfo.lParam = 0;
 
-            hResult = ConnMgrEstablishConnectionSync(ref connectionInfo, ref hConnection, INFINITE, ref status);
+            hResult = ConnMgrEstablishConnectionSync(ref connectionInfo, ref hConnection, (UInt32)CONNECT_WAIT_TIMEOUT, ref status);
 
             if (hResult != S_OK && status != CONNMGR_STATUS_CONNECTED)
             {
