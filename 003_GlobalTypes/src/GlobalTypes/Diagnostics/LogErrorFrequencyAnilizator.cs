@@ -33,15 +33,22 @@ namespace GlobalTypes.Diagnostics
         /// <returns></returns>
         public bool IsStopError()
         {
-            // The first 10 calls only collect timing. From the 11th call on, the total is divided
-            // by the count, for example 9 intervals totalling 900 ms / 11 gives about 82 ms, below
-            // 1000, so errors are stopped.
+            // The first 10 calls only collect timing. From the 11th call on, the latest interval is
+            // added and the total is divided by the number of intervals, for example 10 intervals
+            // totalling 1000 ms / 10 gives 100 ms, below 1000, so errors are stopped.
             if (++error_count > 10)
             {
-                // While the rate stays high the count keeps rising without a reset, so every later
-                // call returns true and the average only falls.
-                if (sum_average_time_eror / error_count < 1000)
+                sum_average_time_eror += (DateTime.UtcNow - time_last_eror).TotalMilliseconds;
+                time_last_eror = DateTime.UtcNow;
+                double average = sum_average_time_eror / (error_count - 1);
+                // While the rate stays high the window is kept at the latest intervals, so the
+                // average rises again once errors become rare.
+                if (average < 1000)
+                {
+                    sum_average_time_eror -= average;
+                    error_count--;
                     return true;
+                }
 
                 // сбросить статистику
                 error_count = 0;
