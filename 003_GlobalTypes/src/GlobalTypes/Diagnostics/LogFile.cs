@@ -27,8 +27,8 @@ namespace GlobalTypes.Diagnostics
                 di.Create();
             }
 
-            // The file name is appended without a separator, so log_path must end with one. For
-            // example, "\Logs\" gives "\Logs\log.txt".
+            // The file name is joined to log_path with Path.Combine, so a trailing separator is
+            // optional. For example, "\Logs\" or "\Logs" gives "\Logs\log.txt".
             this.log_path = di.FullName;
         }
 
@@ -60,8 +60,8 @@ namespace GlobalTypes.Diagnostics
             {
                 if (string.IsNullOrEmpty(internal_log_file_path))
                 {
-                    internal_log_file_path = string.Format("{0}{1}.{2}", LogDataPath, file_name,
-                        file_ex);
+                    internal_log_file_path = Path.Combine(LogDataPath, string.Format("{0}.{1}", file_name,
+                        file_ex));
                 }
 
                 return internal_log_file_path;
@@ -115,7 +115,7 @@ namespace GlobalTypes.Diagnostics
 
                 // The milliseconds keep rolls within one second apart; File.Move throws if the
                 // target already exists.
-                File.Move(InternalLogFilePath, string.Format("{0}{1}_{2}.{3}", LogDataPath, file_name, DateTime.Now.ToString("yyyy_MM_dd__HH_mm_ss_fff"), file_ex));
+                File.Move(InternalLogFilePath, Path.Combine(LogDataPath, string.Format("{0}_{1}.{2}", file_name, DateTime.Now.ToString("yyyy_MM_dd__HH_mm_ss_fff"), file_ex)));
                 CreateLogFile();
                 file_recreated = true;
             }
