@@ -56,7 +56,10 @@ namespace GlobalTypes
         /// <param name="owner">Владелец</param>
         public GeoPoint(GeoPoint owner)
             : this(owner.Lat, owner.Lon, owner.RelevantUntil)
-        { }
+        {
+            this.avg_speed = owner.AvgSpeed;
+            this.direction = owner.Direction;
+        }
 
         /// <summary>
         /// Инициализирует новый экземпляр класса GeoPoint с заданными координатами широты и долготы.
