@@ -90,7 +90,10 @@ namespace GlobalTypesWM
             // offset changed since the last call and is reverted to the previous one.
             if (lastTime > DateTime.MinValue)
                 if ((Math.Abs((now - lastTime).TotalMilliseconds) > 300000) && (!tstampIsValid))
+                {
                     TimeOffset = lastDelta;
+                    now = now1 + TimeOffset;
+                }
             lastTime = now;
             lastDelta = TimeOffset;
             // Result is local time plus TimeOffset plus the accumulated baseTimeDelta.
