@@ -137,6 +137,11 @@ namespace GPSWM
                             // location packets update GPSEnvironment.
                             GPSPacket packet = GPSPacketsFactory.GetGPSPacket(rawData);
 
+                            if (packet != null)
+                            {
+                                RaiseRecivedGPSData(packet);
+                            }
+
                             if (packet is IGPSInfoLocation)
                             {
                                 /// обработка положения
@@ -340,7 +345,7 @@ namespace GPSWM
 
             if (device == null)
             {
-                checker.AddInfoMessage("Устройство не задано");
+                if (checker != null) checker.AddInfoMessage("Устройство не задано");
                 return false;
             }
 
@@ -352,7 +357,7 @@ namespace GPSWM
             {
                 string excpMessage = exp.Message;
 
-                checker.AddInfoMessage("К устройству подключиться не удалось: " + device.ToString());
+                if (checker != null) checker.AddInfoMessage("К устройству подключиться не удалось: " + device.ToString());
                 return false;
             }
 
@@ -361,11 +366,11 @@ namespace GPSWM
                 DateTime begDate = DateTime.UtcNow;
                 int counter = 1;
                 
-                checker.AddInfoMessage("Получаем данные с устройства: " + device.ToString());
+                if (checker != null) checker.AddInfoMessage("Получаем данные с устройства: " + device.ToString());
                 /// в течение 30 секунд пытаемся получить корректные данные
                 while (Math.Abs((DateTime.UtcNow - begDate).TotalSeconds) < 30) 
                 {
-                    checker.AddInfoMessage(string.Format("{0}: попытка {1}", device.ToString(), counter++));
+                    if (checker != null) checker.AddInfoMessage(string.Format("{0}: попытка {1}", device.ToString(), counter++));
                     // A read may itself block (SerialDevice can take over 500 ms), so the number
                     // of attempts is not fixed.
                     if (GPSWM.GPSPacketsFactory.IsGPSString(device.ReadGPSRawData()))
@@ -379,7 +384,7 @@ namespace GPSWM
             catch
             {
                 // Any read error ends the check at once with false.
-                checker.AddInfoMessage("Не удалось получить GPS-данных с устройства: " + device.ToString());
+                if (checker != null) checker.AddInfoMessage("Не удалось получить GPS-данных с устройства: " + device.ToString());
                 return false;
             }
 
