@@ -26,6 +26,7 @@ namespace GPSWM.Devices
             TestParams.ArgTrue(nmeaStrings.Count > 0, timoutMilliSec > 0);
             
             this.gpsStrings = nmeaStrings;
+            this.savedStrings = new List<string>(nmeaStrings);
 
             this.TimoutMilliSec = timoutMilliSec;
         }
@@ -46,6 +47,10 @@ namespace GPSWM.Devices
         {
             // Loads only while gpsStrings is null. Empty lines are skipped, so an empty file
             // leaves the device reporting closed.
+            if (gpsStrings == null && fileName == null)
+            {
+                gpsStrings = new List<string>(savedStrings);
+            }
             if (gpsStrings == null)
             {
                 gpsStrings = new List<string>();
@@ -98,6 +103,10 @@ namespace GPSWM.Devices
         /// Имя файла, в котором записаны строки NMEA.
         /// </summary>
         private string fileName;
+        /// <summary>
+        /// Copy of the lines given to the constructor, restored on Connect.
+        /// </summary>
+        private List<string> savedStrings;
         /// <summary>
         /// Строки NMEA (данные с GPS-датчика), которые происходит жмоделирование.
         /// </summary>
