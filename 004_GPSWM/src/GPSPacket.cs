@@ -51,9 +51,13 @@ namespace GPSWM
             /// Время
             if (!string.IsNullOrEmpty(wordsUpper[9]))
             {
-                // ddmmyy is split into year, month and day. The year is the two-digit number
-                // itself, and time of day is not read.
-                this.DateTime = new DateTime(int.Parse(wordsUpper[9].Substring(4, 2)), int.Parse(wordsUpper[9].Substring(2, 2)), int.Parse(wordsUpper[9].Substring(0, 2)));
+                // ddmmyy is split into year, month and day. The two-digit year is expanded to
+                // four digits, and time of day is read from field 1 (hhmmss) when present.
+                this.DateTime = new DateTime(CultureInfo.InvariantCulture.Calendar.ToFourDigitYear(int.Parse(wordsUpper[9].Substring(4, 2))), int.Parse(wordsUpper[9].Substring(2, 2)), int.Parse(wordsUpper[9].Substring(0, 2)));
+                if (!string.IsNullOrEmpty(wordsUpper[1]) && wordsUpper[1].Length >= 6)
+                {
+                    this.DateTime = this.DateTime.Add(new TimeSpan(int.Parse(wordsUpper[1].Substring(0, 2)), int.Parse(wordsUpper[1].Substring(2, 2)), int.Parse(wordsUpper[1].Substring(4, 2))));
+                }
             }
             else
             {
