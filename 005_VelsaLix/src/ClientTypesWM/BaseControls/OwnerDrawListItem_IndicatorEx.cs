@@ -43,11 +43,11 @@ namespace ClientTypesWM.BaseControls
             IndicatorFont = new Font((base.Font ?? font).Name, Convert.ToSingle(DefaultIndicatorHeight * graphics.ClipBounds.Height), (base.Font ?? font).Style);
 
             // The font shrinks by 10% on each pass, so for example 80 becomes 72 and then 64.8,
-            // until the sample text fits.
+            // until the sample text fits or the next size would drop below one point.
             while (true)
             {
                 Rectangle rect = PlatformAPIs.TextHeightForWidth(graphics, "88:88", metricsRect, IndicatorFont);
-                if (rect.Width <= outerRect.Width)
+                if (rect.Width <= outerRect.Width || IndicatorFont.Size * 0.9 < 1)
                     break;
 
                 IndicatorFont = new Font(IndicatorFont.Name, Convert.ToSingle(IndicatorFont.Size * 0.9), IndicatorFont.Style);
