@@ -137,6 +137,7 @@ namespace Max.Client
 			setCompliteInfo = false;
 			sentCompliteInfo = false;
 			savedCompliteInfo = false;
+			compliteInfoActivatedOnLoad = false;
 			manualAddedMargins = null;
 			TotalCost = 0;
 			WaitCost = 0;
@@ -524,8 +525,7 @@ namespace Max.Client
 
 			// A journal loaded with completion set but fare details not set is sent with the
 			// loaded cost values anyway. compliteInfoActivatedOnLoad goes to the server with those
-			// details to mark this case. ResetJournal does not touch the flag, so it stays true
-			// for the life of the process.
+			// details to mark this case. ResetJournal clears the flag before the next order.
 			if (setOrderComplited && !setCompliteInfo)
 			{
 				compliteInfoActivatedOnLoad = true;
