@@ -48,6 +48,7 @@ namespace Max.Client
 			IdDriver = idDriver;
 			IdSession = idSession;
 			SessionParams.optionsFromServer = optionsFromServer;
+			orderCommandProcessingInfo = null;
 
 			if (OptionsFromServer.ContainsKey(TerminalOptionsFromServer.CurrentDomainTimeDelta))
 			{
@@ -60,6 +61,7 @@ namespace Max.Client
 			IdDriver = -1;
 			IdSession = -1;
 			OptionsFromServer.Clear();
+			orderCommandProcessingInfo = null;
 		}
 
 		public static List<OrderCommandProcessingInfo> OrderCommandProcessingInfo
