@@ -81,7 +81,7 @@ namespace Max.Controls
 			string filename = FindImageFilenameById(idImage);
 			if (!string.IsNullOrEmpty(filename) && File.Exists(filename))
 			{
-				Bitmap bmp = new Bitmap(filename);
+				Bitmap bmp = new Bitmap(new MemoryStream(File.ReadAllBytes(filename)));
 				cache.Add(idImage, bmp);
 				return bmp;
 			}
