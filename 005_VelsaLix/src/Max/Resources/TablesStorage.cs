@@ -95,6 +95,8 @@ namespace Max.Resources
         /// </summary>
         public static List<TerminalTableDataInfo_Row> GetTableRows(short idTable)
         {
+            CheckTables();
+
             lock (sync_tables)
             {
                 return tables.ContainsKey(idTable) ? tables[idTable].Values[0] : null;
