@@ -196,6 +196,7 @@ namespace Max.Signaling
             }
             set
             {
+                waveOutGetVolume(IntPtr.Zero, out signalVolume);
                 if (signalVolume != value)
                 {
                     signalVolume = value;
