@@ -608,8 +608,8 @@ namespace Max.ViewRepresentersForStates.Views.Options
 
             set
             {
-                // The change check uses the cached field, while the getter reads the checkbox.
-                if (useAlternativeComm != value)
+                // The change check reads the checkbox through the getter, as the cached field may be stale.
+                if (UseAlternativeCommConnection != value)
                 {
                     useAlternativeComm = value;
                     ((OwnerDrawListItem_CheckedValue)List.Items[listIdAlternativeComm]).IsChecked = value;
@@ -628,7 +628,7 @@ namespace Max.ViewRepresentersForStates.Views.Options
 
             set
             {
-                if (useAlternativeCommCE != value)
+                if (UseAlternativeCommConnectionCE != value)
                 {
                     useAlternativeCommCE = value;
                     ((OwnerDrawListItem_CheckedValue)List.Items[listIdAlternativeCommCE]).IsChecked = value;
