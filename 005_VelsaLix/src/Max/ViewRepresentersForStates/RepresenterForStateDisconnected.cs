@@ -401,9 +401,9 @@ namespace Max.ViewRepresentersForStates
             this.newOrderOptions.SoundVolumeForNewOrder = this.DriverTerminalClientController.SoundVolumeForNewOrder;
             this.newOrderOptions.SoundVolumeForNewOrderMax = this.DriverTerminalClientController.SoundVolumeForNewOrderMax;
             this.newOrderOptions.SoundFileNameForNewOrder = this.DriverTerminalClientController.SoundFileNameForNewOrder;
-            // Signals are numbered 1 to 13. Each one's on/off flag and sound file are copied from
+            // Signals are numbered 1 to 14. Each one's on/off flag and sound file are copied from
             // the controller into the view.
-            for (int i = 1; i < 14; i++ ){
+            for (int i = 1; i < 15; i++ ){
                 this.newOrderOptions.SetExecSignal((byte)i, this.DriverTerminalClientController.IsExecSignal((byte)i));
                 this.newOrderOptions.SetSignalFile((byte)i, this.DriverTerminalClientController.GetSignalFile((byte)i));
             }
@@ -437,8 +437,8 @@ namespace Max.ViewRepresentersForStates
             this.DriverTerminalClientController.PlaySoundOnNewOrder = this.newOrderOptions.PlaySoundOnNewOrder;
             this.DriverTerminalClientController.SoundVolumeForNewOrder = this.newOrderOptions.SoundVolumeForNewOrder;
             this.DriverTerminalClientController.SoundFileNameForNewOrder = this.newOrderOptions.SoundFileNameForNewOrder;
-            // Same numbering, 1 to 13, copied back from the view into the controller.
-            for (int i = 1; i < 14; i++)
+            // Same numbering, 1 to 14, copied back from the view into the controller.
+            for (int i = 1; i < 15; i++)
             {
                 this.DriverTerminalClientController.SetExecSignal((byte)i, this.newOrderOptions.IsExecSignal((byte)i));
                 this.DriverTerminalClientController.SetSignalFile((byte)i, this.newOrderOptions.GetSignalFile((byte)i));

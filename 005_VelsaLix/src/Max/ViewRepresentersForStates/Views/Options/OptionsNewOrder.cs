@@ -274,8 +274,8 @@ namespace Max.ViewRepresentersForStates.Views.Options
                     bool bHasItem = false;
                     byte signal = 1;
                     // Maps a clicked file row back to its signal: id 4+2i gives signal i+1. For
-                    // example, id 8 gives signal 3. The loop checks ids 4 to 28.
-                    for (int i = 0; i < 13; ++i)
+                    // example, id 8 gives signal 3. The loop checks ids 4 to 30.
+                    for (int i = 0; i < 14; ++i)
                     {
                         if (selectedItem.Id.Equals((listIdSoundFileName1 + 2 * i).ToString(),
                                                                      StringComparison.OrdinalIgnoreCase))
@@ -333,9 +333,9 @@ namespace Max.ViewRepresentersForStates.Views.Options
             this.List.UpdateItem(this.listIdPlaySound.ToString(), this.List.Items[listIdPlaySound].Text);
             this.List.UpdateItem(this.listIdSoundFileName.ToString(), this.SoundFileNameForNewOrder);
             this.List.UpdateItem(this.listIdSoundVolume.ToString(), this.List.Items[listIdSoundVolume].Text);
-            for (int i = 0; i < 13; ++i)
+            for (int i = 0; i < 14; ++i)
             {
-                // i runs 0 to 12, so the pairs with ids 3 to 28 are refreshed. Signal i+1 is read
+                // i runs 0 to 13, so the pairs with ids 3 to 30 are refreshed. Signal i+1 is read
                 // for the file row.
                 this.List.UpdateItem((this.listIdPlaySound1 + 2 * i).ToString(), this.List.Items[listIdPlaySound1 + 2 * i].Text);
                 this.List.UpdateItem((this.listIdSoundFileName1 + 2 * i).ToString(),this.GetSignalFile((byte)(i + 1)));
