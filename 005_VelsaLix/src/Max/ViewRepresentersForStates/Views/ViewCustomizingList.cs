@@ -207,11 +207,12 @@ namespace Max.ViewRepresentersForStates.Views
 
             try
             {
-                // The centre key runs the first match: the middle command, then the single left
-                // command when there are several right ones, then whichever single left or right
-                // command is the only select command. If both single commands are select commands,
-                // or neither is, the base class handles it.
-                if (this.MiddleCommand != TerminalCommandCodes.Unknown)
+                // The centre key runs the first match: the middle command unless the middle key
+                // shows the info command, then the single left command when there are several
+                // right ones, then whichever single left or right command is the only select
+                // command. If both single commands are select commands, or neither is, the base
+                // class handles it.
+                if (this.MiddleCommand != TerminalCommandCodes.Unknown && this.middleCommandInfo == null)
                 {
                     this.ProcessMenuCommand(this.viewDescriptor.ListId, this.middleCmd);
 
@@ -301,6 +302,7 @@ namespace Max.ViewRepresentersForStates.Views
                     }
                 }
 
+                this.LeftExtraCommands.Clear();
                 this.AddMenuCommands(0, this.viewDescriptor.IdLeftButtonsTable, this.LeftButtons, this.LeftExtraCommands);
             }
 
@@ -309,7 +311,7 @@ namespace Max.ViewRepresentersForStates.Views
             // blanks the key.
             if (string.IsNullOrEmpty(selectedItem.Description))
             {
-                if ((int)selectedItem.Tag2 != 0 && this.LeftButtons.Contains((TerminalCommandCodes)selectedItem.Tag2))
+                if ((int)selectedItem.Tag2 != 0 && this.LeftButtons != null && this.LeftButtons.Contains((TerminalCommandCodes)selectedItem.Tag2))
                 {
                     this.MiddleCommand = (TerminalCommandCodes)selectedItem.Tag2;
 
@@ -757,7 +759,7 @@ namespace Max.ViewRepresentersForStates.Views
                         // otherwise.
                         this.List.Items.Add(new OwnerDrawListItem(item.KeyValue, string.IsNullOrEmpty(item.ShortStringValue) ? item.StringValue : item.ShortStringValue)
                         {
-                            ItemState = (!string.IsNullOrEmpty(customListDescriptor.DefultItem) && customListDescriptor.DefultItem.Equals(item.KeyValue, StringComparison.CurrentCultureIgnoreCase))
+                            ItemState = (!string.IsNullOrEmpty(idSelectedItem) && idSelectedItem.Equals(item.KeyValue, StringComparison.CurrentCultureIgnoreCase))
                                 ? DrawItemState.Selected
                                 : DrawItemState.Active,
                             ShowTagAsTime = this.viewDescriptor.ShowTagAsTime,
