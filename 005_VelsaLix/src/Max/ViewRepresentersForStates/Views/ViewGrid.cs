@@ -277,12 +277,13 @@ namespace Max.ViewRepresentersForStates.Views
 					}
 				}
 
+				LeftExtraCommands.Clear();
 				AddMenuCommands(0, viewDescriptor.IdLeftButtonsTable, LeftButtons, LeftExtraCommands);
 			}
 
 			// A nonzero Tag2 naming one of the offered left commands overrides the dynamic middle
 			// choice.
-			if (selectedItem.Tag2 != 0 && LeftButtons.Contains((TerminalCommandCodes)selectedItem.Tag2))
+			if (selectedItem.Tag2 != 0 && LeftButtons != null && LeftButtons.Contains((TerminalCommandCodes)selectedItem.Tag2))
 			{
 				MiddleCommand = (TerminalCommandCodes)selectedItem.Tag2;
 				AddMenuCommands(1, -1, new List<TerminalCommandCodes> { MiddleCommand }, null);
@@ -764,8 +765,17 @@ namespace Max.ViewRepresentersForStates.Views
 						}
 						else
 						{
-							string cmd = ButtonsMenuForm.ShowDlg(this.HostForm, 2, Program.taxiClientController.Options, RightExtraCommands);
-							Focus();
+							List<IViewListElement> selItems = (Buttons != null) ? Buttons.SelectedItems : null;
+							string cmd = null;
+							try
+							{
+								cmd = ButtonsMenuForm.ShowDlg(this.HostForm, 2, Program.taxiClientController.Options, RightExtraCommands);
+								Focus();
+							}
+							finally
+							{
+								Buttons.SelectedItems = selItems;
+							}
 							if (!String.IsNullOrEmpty(cmd))
 							{
 								foreach (CommandItem extraCommand in RightExtraCommands)
