@@ -49,7 +49,7 @@ namespace RepositoryApp.RoundRules
         }
 
         /// <summary>
-        /// An accuracy above 1 rounds the integer part to multiples of the step. For example, with
+        /// An accuracy above 1 rounds the value to multiples of the step. For example, with
         /// step 5 and value 12, Math gives 10, Up gives 15 and Down gives 10. Accuracy 1 rounds to
         /// whole numbers, and a negative accuracy keeps that many decimals.
         /// </summary>
@@ -58,10 +58,10 @@ namespace RepositoryApp.RoundRules
             shouldReturn = false;
             if (rrule.Accuracy > 1)
             {
-                // Convert.ToInt32 rounds the value first, so 12.6 is handled as 13.
-                int k = Convert.ToInt32(value) / rrule.Accuracy;
+                // The fractional part is kept, so 12.6 is handled as 12.6.
+                int k = Convert.ToInt32(Math.Truncate(value / rrule.Accuracy));
 
-                int delta = Convert.ToInt32(value) - rrule.Accuracy * k;
+                double delta = value - rrule.Accuracy * k;
                 if (delta == 0)
                 {
                     shouldReturn = true;
