@@ -30,7 +30,8 @@ namespace TaxiExchangeTypes.Terminals
                 else
                     return 0; 
             }
-            value = value - threshold;
+            if (thresholdEnabled)
+                value = value - threshold;
             double result = RoundController.ExecuteRoundRule(
                 (thresholdEnabled ? thresholdCost : 0)
                 + cost * value / interval,
