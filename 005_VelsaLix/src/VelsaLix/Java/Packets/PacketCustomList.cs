@@ -456,6 +456,9 @@ namespace VelsaLix.Java.Packets
 				case SUB_PACKET_LIST_ID:
 					ListId = PacketUtils.ExtractInt16(subPacketData);
 					break;
+				case SUB_PACKET_LIST_ID_EXTRA:
+					ListId_Extra = PacketUtils.ExtractInt32(subPacketData);
+					break;
 				case SUB_PACKET_DEFAULT_ID:
 					DefultItem = PacketUtils.ExtractString(subPacketData);
 					break;
