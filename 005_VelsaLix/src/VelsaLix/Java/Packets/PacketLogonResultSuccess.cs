@@ -540,7 +540,7 @@ namespace VelsaLix.Java.Packets
                     }
                     // The key is the phone id byte at offset 4; a repeated phone id throws
                     // ArgumentException from Dictionary.Add.
-                    servicePhones.Add((ServicePhones)PacketUtils.getByte(subPacketData, 4), PacketUtils.getString(subPacketData, 6, PacketUtils.getWord(subPacketData, 5)));
+                    servicePhones.Add((ServicePhones)PacketUtils.getByte(subPacketData, 4), PacketUtils.getString(subPacketData, 7, PacketUtils.getWord(subPacketData, 5)));
                     break;
                 case SUB_PACKET_COMMAND_PROCESSING_INFO:
                     List<OrderCommandProcessingInfo> orderCommandProcessingInfos;
