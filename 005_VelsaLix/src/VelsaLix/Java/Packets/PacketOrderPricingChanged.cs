@@ -220,7 +220,7 @@ namespace VelsaLix.Java.Packets
                     bytes.Add(PacketUtils.CreateSubPacketByte(SUB_PACKET_DISCOUNT_TYPE, (byte)OnOrderInfo.DiscountType));
 
                     if (!GlobalTypes.MathUtils.IsZero(OnOrderInfo.DiscountValue))
-                        bytes.Add(PacketUtils.CreateSubPacketDouble(SUB_PACKET_DISCOUNT_VALUE, OnOrderInfo.DiscountValue + 0.01));
+                        bytes.Add(PacketUtils.CreateSubPacketDouble(SUB_PACKET_DISCOUNT_VALUE, OnOrderInfo.DiscountValue));
                     if (!string.IsNullOrEmpty(OnOrderInfo.DiscountDescription))
                         bytes.Add(PacketUtils.CreateSubPacketStr(SUB_PACKET_DISCOUNT_DESCRIPTION, OnOrderInfo.DiscountDescription));
                 }
