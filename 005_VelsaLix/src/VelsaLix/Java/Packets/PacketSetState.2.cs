@@ -86,7 +86,7 @@ namespace VelsaLix.Java.Packets
 					PacketUtils.GetWord((short)tableRow.IdTable),
 					PacketUtils.GetStringLV(tableRow.IdRow),
 					PacketUtils.GetByte((byte)tableRow.DataHash),
-					PacketUtils.GetDWord((byte)tableRow.Tag2),
+					PacketUtils.GetDWord(tableRow.Tag2),
 					PacketUtils.GetStringLV(tableRow.ShortStringValue)
 				}));
             }
