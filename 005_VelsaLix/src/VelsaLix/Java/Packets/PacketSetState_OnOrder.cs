@@ -219,7 +219,7 @@ namespace VelsaLix.Java.Packets
 					packetBytes.Add(PacketUtils.CreateSubPacketByte(SUB_PACKET_DISCOUNT_TYPE, (byte)OnOrderInfo.DiscountType));
 					if (!MathUtils.IsZero(OnOrderInfo.DiscountValue))
 					{
-						packetBytes.Add(PacketUtils.CreateSubPacketDouble(SUB_PACKET_DISCOUNT_VALUE, OnOrderInfo.DiscountValue + 0.01));
+						packetBytes.Add(PacketUtils.CreateSubPacketDouble(SUB_PACKET_DISCOUNT_VALUE, OnOrderInfo.DiscountValue));
 					}
 					if (!string.IsNullOrEmpty(OnOrderInfo.DiscountDescription))
 					{
