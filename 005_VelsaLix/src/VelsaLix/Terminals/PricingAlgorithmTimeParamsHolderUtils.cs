@@ -44,7 +44,7 @@ namespace VelsaLix.Terminals
 			}
 
 			// The excess over the threshold is rounded again by the argument rule before pricing.
-			value = RepositoryApp.RoundRules.RoundController.ExecuteRoundRule(value - holder.Threshold, new RepositoryApp.RoundRules.RoundRule(-1, Convert.ToInt32(holder.RoundArg_RoundValue), holder.RoundArg_RuleType, 0), out tmp);
+			value = RepositoryApp.RoundRules.RoundController.ExecuteRoundRule(value - (holder.ThresholdEnabled ? holder.Threshold : 0), new RepositoryApp.RoundRules.RoundRule(-1, Convert.ToInt32(holder.RoundArg_RoundValue), holder.RoundArg_RuleType, 0), out tmp);
 
 			if (!tmp)
 				throw new Exception(string.Format("Не удалось выполнить округление параметра ({1}).{0}Тип округления: {2}{0}Величина округления: {3}",
