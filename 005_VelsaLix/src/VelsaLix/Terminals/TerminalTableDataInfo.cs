@@ -66,7 +66,9 @@ namespace VelsaLix.Terminals
 		/// <returns></returns>
 		public Int32 CompareTo(Object obj)
 		{
-			// Any object that is not a CustomListItem_Table, including null, sorts as equal.
+			// Any object that is neither a TerminalTableDataInfo nor a CustomListItem_Table, including null, sorts as equal.
+			if (obj is TerminalTableDataInfo)
+				return ((Int16)IdTable).CompareTo((Int16)((TerminalTableDataInfo)obj).IdTable);
 			if (!(obj is CustomListItem_Table))
 				return 0;
 
