@@ -33,6 +33,16 @@ namespace Tests
         }
 
         [Fact]
+        public void LinkClosedByTheServerLogsOnInTheBackground()
+        {
+            max.LogOn();
+            max.MarkLog();
+            max.Send("close");
+            Assert.True(max.WaitLog("cLogonBackground", 30));
+            Assert.Equal(TerminalState.Connected, max.State);
+        }
+
+        [Fact]
         public void WorkMenuButtonsSendTheirCodesAndExitDisconnects()
         {
             // The buttons' captions are the server's resources, read when the menu is made.

@@ -130,6 +130,20 @@ namespace Tests
         }
 
         [Fact]
+        public void FareJustAboveAStepIsRoundedUpToTheNextStep()
+        {
+            // 33 per km in fact beyond 2 included: 9.1 km cost 300.3, up to tens 310.
+            var tariff = new TaxometerOptionsOnTerminal(100, 0, TaxometerCalculateMode.ByKM, 0, 33, 1, 2, 10, 1, 0, 0, 0, 0, 0, 0, 1, 0,
+                RuleType.Math, 1, RuleType.Math, 0.1, RuleType.Up, 10, TaxometerCalcType.InFact, "Город");
+            tariff.Init();
+            tariff.Distance = 11.1;
+
+            tariff.Recalc();
+
+            Assert.Equal(310, tariff.TotalCost);
+        }
+
+        [Fact]
         public void WaitingCostIsTheThresholdFeePlusEachMinuteBeyondRoundedUp()
         {
             // First 5 minutes for 50, then 7 per minute, minutes rounded to whole, the sum up to tens.
