@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 19 (GPS), 20 (signals) and 24 (keep-awake) through the running program.</summary>
+    /// <summary>GPS, signals and keep-awake through the running program.</summary>
     [Collection("Program")]
     public class GpsSignalsTests
     {

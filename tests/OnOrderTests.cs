@@ -15,7 +15,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 13 to 18 against the stand-in: sub-states by the driver's buttons and forced by the
+    /// On order, against the stand-in: sub-states by the driver's buttons and forced by the
     /// server, paid waiting, the taxometer's idle toggle and fare rule, a pricing change, extras and the manual
     /// cost floor, the journal's acknowledgement and the alert.
     /// </summary>

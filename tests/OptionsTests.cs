@@ -13,8 +13,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 2 and 3 (options pages, about) from the Disconnected screen; job 4 (exit) is in
-    /// StartTests.
+    /// Options pages and about from the Disconnected screen; exit is in StartTests.
     /// </summary>
     [Collection("Program")]
     public class OptionsTests

@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Server-driven screens (job 10), pop-up lists from tables (job 11), input values (job 12).
+    /// Server-driven screens, pop-up lists from tables and input values.
     /// </summary>
     [Collection("Program")]
     public class ScreensTests
