@@ -24,45 +24,45 @@ namespace VelsaLix.Java.Packets
         /// </summary>
         public void GetTaxometerSubPackets(List<byte[]> data)
         {
-            data.Add(PacketUtils.CreateSubPacketInt32(4105, taxometerOptions.PriceMinimal));
-            data.Add(PacketUtils.CreateSubPacketInt32(4109, taxometerOptions.FirstFreeMinutes));
+            data.Add(PacketUtils.CreateSubPacketInt32(PacketContent.SUB_PACKET_ORDER_MIN_PRICE, taxometerOptions.PriceMinimal));
+            data.Add(PacketUtils.CreateSubPacketInt32(PacketContent.SUB_PACKET_ORDER_FREE_FIRST_MINUTES, taxometerOptions.FirstFreeMinutes));
             // Mixed is never sent. The reader leaves CalculateMode untouched when this code
             // is absent, so the receiving object must already hold Mixed by default.
             if (taxometerOptions.CalculateMode != TaxometerCalculateMode.Mixed)
             {
                 // The byte cast keeps only the low 8 bits, so enum values above 255 would arrive
                 // changed. The same holds for every (byte) cast below.
-                data.Add(PacketUtils.CreateSubPacketByte(4120, (byte)taxometerOptions.CalculateMode));
+                data.Add(PacketUtils.CreateSubPacketByte(PacketContent.SUB_PACKET_ORDER_CALCULATE_MODE, (byte)taxometerOptions.CalculateMode));
             }
             // Zero or negative delays are not sent, and the receiver keeps its current value for
             // them.
             if (taxometerOptions.StartCalculateDistanceAfterTimeSec > 0)
             {
-                data.Add(PacketUtils.CreateSubPacketInt32(4121, taxometerOptions.StartCalculateDistanceAfterTimeSec));
+                data.Add(PacketUtils.CreateSubPacketInt32(PacketContent.SUB_PACKET_ORDER_START_CALCULATE_DISTANCE_AFTER_TIME_SEC, taxometerOptions.StartCalculateDistanceAfterTimeSec));
             }
             data.Add(PacketUtils.CreateSubPacketInt32(4097, taxometerOptions.PriceKm));
             data.Add(PacketUtils.CreateSubPacketInt32(4098, taxometerOptions.ForEachKm));
             data.Add(PacketUtils.CreateSubPacketInt32(4099, taxometerOptions.PriceMinutes));
-            data.Add(PacketUtils.CreateSubPacketInt32(4100, taxometerOptions.ForEachMinute));
-            data.Add(PacketUtils.CreateSubPacketInt32(4101, taxometerOptions.AvgVelocityForTime));
-            data.Add(PacketUtils.CreateSubPacketInt32(4102, taxometerOptions.AvgVelocityForTimeIntervalSec));
-            data.Add(PacketUtils.CreateSubPacketInt32(4103, taxometerOptions.AvgVelocityForKm));
-            data.Add(PacketUtils.CreateSubPacketInt32(4104, taxometerOptions.AvgVelocityForKmIntervalSec));
-            data.Add(PacketUtils.CreateSubPacketInt32(4106, taxometerOptions.IdlePrice));
-            data.Add(PacketUtils.CreateSubPacketInt32(4107, taxometerOptions.IdleForEachMinute));
-            data.Add(PacketUtils.CreateSubPacketInt32(4108, taxometerOptions.FallInterval));
-            data.Add(PacketUtils.CreateSubPacketByte(4111, (byte)taxometerOptions.RoundTypeLastMinuite));
+            data.Add(PacketUtils.CreateSubPacketInt32(PacketContent.SUB_PACKET_ORDER_FOREACHMINUTE, taxometerOptions.ForEachMinute));
+            data.Add(PacketUtils.CreateSubPacketInt32(PacketContent.SUB_PACKET_ORDER_AVGVELOCITYFORTIME, taxometerOptions.AvgVelocityForTime));
+            data.Add(PacketUtils.CreateSubPacketInt32(PacketContent.SUB_PACKET_ORDER_AVGVELOCITYFORTIMEINTERVAL, taxometerOptions.AvgVelocityForTimeIntervalSec));
+            data.Add(PacketUtils.CreateSubPacketInt32(PacketContent.SUB_PACKET_ORDER_AVGVELOCITYFORKM, taxometerOptions.AvgVelocityForKm));
+            data.Add(PacketUtils.CreateSubPacketInt32(PacketContent.SUB_PACKET_ORDER_AVGVELOCITYFORKMINTERVAL, taxometerOptions.AvgVelocityForKmIntervalSec));
+            data.Add(PacketUtils.CreateSubPacketInt32(PacketContent.SUB_PACKET_ORDER_IDLEPRICE, taxometerOptions.IdlePrice));
+            data.Add(PacketUtils.CreateSubPacketInt32(PacketContent.SUB_PACKET_ORDER_IDLEFOREACHMINUTE, taxometerOptions.IdleForEachMinute));
+            data.Add(PacketUtils.CreateSubPacketInt32(PacketContent.SUB_PACKET_ORDER_FALLINTERVAL, taxometerOptions.FallInterval));
+            data.Add(PacketUtils.CreateSubPacketByte(PacketContent.SUB_PACKET_ORDER_ROUNDTYPELASTMINUITE, (byte)taxometerOptions.RoundTypeLastMinuite));
             // Doubles travel as their raw 64-bit pattern and are read back with ExtractDouble, so
             // no precision is lost.
-            data.Add(PacketUtils.CreateSubPacketInt64(4110, PacketUtils.DoubleToInt64Bits(taxometerOptions.RoundLastMinuite)));
-            data.Add(PacketUtils.CreateSubPacketByte(4113, (byte)taxometerOptions.RoundTypeLastKm));
-            data.Add(PacketUtils.CreateSubPacketInt64(4112, PacketUtils.DoubleToInt64Bits(taxometerOptions.RoundLastKm)));
-            data.Add(PacketUtils.CreateSubPacketByte(4115, (byte)taxometerOptions.RoundTypePrice));
-            data.Add(PacketUtils.CreateSubPacketInt64(4114, PacketUtils.DoubleToInt64Bits(taxometerOptions.RoundPrice)));
-            data.Add(PacketUtils.CreateSubPacketByte(4117, (byte)taxometerOptions.CalcType));
-            data.Add(PacketUtils.CreateSubPacketInt32(4118, taxometerOptions.IncludedIntervalKm));
-            data.Add(PacketUtils.CreateSubPacketInt32(4119, taxometerOptions.IncludedIntervalMinutes));
-            data.Add(PacketUtils.CreateSubPacketStr(4116, taxometerOptions.TariffName));
+            data.Add(PacketUtils.CreateSubPacketInt64(PacketContent.SUB_PACKET_ORDER_ROUNDLASTMINUITE, PacketUtils.DoubleToInt64Bits(taxometerOptions.RoundLastMinuite)));
+            data.Add(PacketUtils.CreateSubPacketByte(PacketContent.SUB_PACKET_ORDER_ROUNDTYPELASTKM, (byte)taxometerOptions.RoundTypeLastKm));
+            data.Add(PacketUtils.CreateSubPacketInt64(PacketContent.SUB_PACKET_ORDER_ROUNDLASTKM, PacketUtils.DoubleToInt64Bits(taxometerOptions.RoundLastKm)));
+            data.Add(PacketUtils.CreateSubPacketByte(PacketContent.SUB_PACKET_ORDER_ROUNDTYPEPRICE, (byte)taxometerOptions.RoundTypePrice));
+            data.Add(PacketUtils.CreateSubPacketInt64(PacketContent.SUB_PACKET_ORDER_ROUNDPRICE, PacketUtils.DoubleToInt64Bits(taxometerOptions.RoundPrice)));
+            data.Add(PacketUtils.CreateSubPacketByte(PacketContent.SUB_PACKET_ORDER_CALC_TYPE, (byte)taxometerOptions.CalcType));
+            data.Add(PacketUtils.CreateSubPacketInt32(PacketContent.SUB_PACKET_ORDER_INCLUDE_KM, taxometerOptions.IncludedIntervalKm));
+            data.Add(PacketUtils.CreateSubPacketInt32(PacketContent.SUB_PACKET_ORDER_INCLUDE_MINUTES, taxometerOptions.IncludedIntervalMinutes));
+            data.Add(PacketUtils.CreateSubPacketStr(PacketContent.SUB_PACKET_TARIFF_NAME, taxometerOptions.TariffName));
         }
 
         /// <summary>
@@ -75,18 +75,18 @@ namespace VelsaLix.Java.Packets
             short subPacketType = PacketUtils.getWord(subPacket, 0);
             switch(subPacketType)
             {
-                case 4105:
+                case PacketContent.SUB_PACKET_ORDER_MIN_PRICE:
                     taxometerOptions.PriceMinimal = PacketUtils.ExtractInt32(subPacket);
                     break;
-                case 4109:
+                case PacketContent.SUB_PACKET_ORDER_FREE_FIRST_MINUTES:
                     taxometerOptions.FirstFreeMinutes = PacketUtils.ExtractInt32(subPacket);
                     break;
-                case 4120:
+                case PacketContent.SUB_PACKET_ORDER_CALCULATE_MODE:
                     // Byte values are cast to the enums unchecked, so an undefined number is
                     // stored as is.
                     taxometerOptions.CalculateMode = (TaxometerCalculateMode)PacketUtils.ExtractByte(subPacket);
                     break;
-                case 4121:
+                case PacketContent.SUB_PACKET_ORDER_START_CALCULATE_DISTANCE_AFTER_TIME_SEC:
                     taxometerOptions.StartCalculateDistanceAfterTimeSec = PacketUtils.ExtractInt32(subPacket);
                     break;
                 case 4097:
@@ -98,58 +98,58 @@ namespace VelsaLix.Java.Packets
                 case 4099:
                     taxometerOptions.PriceMinutes = PacketUtils.ExtractInt32(subPacket);
                     break;
-                case 4100:
+                case PacketContent.SUB_PACKET_ORDER_FOREACHMINUTE:
                     taxometerOptions.ForEachMinute = PacketUtils.ExtractInt32(subPacket);
                     break;
-                case 4101:
+                case PacketContent.SUB_PACKET_ORDER_AVGVELOCITYFORTIME:
                     taxometerOptions.AvgVelocityForTime = PacketUtils.ExtractInt32(subPacket);
                     break;
-                case 4102:
+                case PacketContent.SUB_PACKET_ORDER_AVGVELOCITYFORTIMEINTERVAL:
                     taxometerOptions.AvgVelocityForTimeIntervalSec = PacketUtils.ExtractInt32(subPacket);
                     break;
-                case 4103:
+                case PacketContent.SUB_PACKET_ORDER_AVGVELOCITYFORKM:
                     taxometerOptions.AvgVelocityForKm = PacketUtils.ExtractInt32(subPacket);
                     break;
-                case 4104:
+                case PacketContent.SUB_PACKET_ORDER_AVGVELOCITYFORKMINTERVAL:
                     taxometerOptions.AvgVelocityForKmIntervalSec = PacketUtils.ExtractInt32(subPacket);
                     break;
-                case 4106:
+                case PacketContent.SUB_PACKET_ORDER_IDLEPRICE:
                     taxometerOptions.IdlePrice = PacketUtils.ExtractInt32(subPacket);
                     break;
-                case 4107:
+                case PacketContent.SUB_PACKET_ORDER_IDLEFOREACHMINUTE:
                     taxometerOptions.IdleForEachMinute = PacketUtils.ExtractInt32(subPacket);
                     break;
-                case 4108:
+                case PacketContent.SUB_PACKET_ORDER_FALLINTERVAL:
                     taxometerOptions.FallInterval = PacketUtils.ExtractInt32(subPacket);
                     break;
-                case 4111:
+                case PacketContent.SUB_PACKET_ORDER_ROUNDTYPELASTMINUITE:
                     taxometerOptions.RoundTypeLastMinuite = (RepositoryApp.RoundRules.RuleType)PacketUtils.ExtractByte(subPacket);
                     break;
-                case 4110:
+                case PacketContent.SUB_PACKET_ORDER_ROUNDLASTMINUITE:
                     taxometerOptions.RoundLastMinuite = PacketUtils.ExtractDouble(subPacket);
                     break;
-                case 4113:
+                case PacketContent.SUB_PACKET_ORDER_ROUNDTYPELASTKM:
                     taxometerOptions.RoundTypeLastKm = (RepositoryApp.RoundRules.RuleType)PacketUtils.ExtractByte(subPacket);
                     break;
-                case 4112:
+                case PacketContent.SUB_PACKET_ORDER_ROUNDLASTKM:
                     taxometerOptions.RoundLastKm = PacketUtils.ExtractDouble(subPacket);
                     break;
-                case 4115:
+                case PacketContent.SUB_PACKET_ORDER_ROUNDTYPEPRICE:
                     taxometerOptions.RoundTypePrice = (RepositoryApp.RoundRules.RuleType)PacketUtils.ExtractByte(subPacket);
                     break;
-                case 4114:
+                case PacketContent.SUB_PACKET_ORDER_ROUNDPRICE:
                     taxometerOptions.RoundPrice = PacketUtils.ExtractDouble(subPacket);
                     break;
-                case 4116:
+                case PacketContent.SUB_PACKET_TARIFF_NAME:
                     taxometerOptions.TariffName = PacketUtils.ExtractString(subPacket);
                     break;
-                case 4117:
+                case PacketContent.SUB_PACKET_ORDER_CALC_TYPE:
                     taxometerOptions.CalcType = (TaxometerCalcType)PacketUtils.ExtractByte(subPacket);
                     break;
-                case 4118:
+                case PacketContent.SUB_PACKET_ORDER_INCLUDE_KM:
                     taxometerOptions.IncludedIntervalKm = PacketUtils.ExtractInt32(subPacket);
                     break;
-                case 4119:
+                case PacketContent.SUB_PACKET_ORDER_INCLUDE_MINUTES:
                     taxometerOptions.IncludedIntervalMinutes = PacketUtils.ExtractInt32(subPacket);
                     break;
                 // Callers must pass only taxometer sub-packets. Any other type ends in
