@@ -291,7 +291,7 @@ namespace Max.Resources
                     // A non-image item with Id 20007 ends the loop: the store is saved, the
                     // controller connects to the server, and any later items in the list are not
                     // stored.
-                    if (item.Id == 20007)
+                    if (item.Id == (short)TerminalResourceItemIds.TX_ID_SYSSTR_LOADED_STRINGS_HASH)
                     {
                         SafeSave();
 

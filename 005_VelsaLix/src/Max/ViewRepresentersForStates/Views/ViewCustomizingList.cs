@@ -778,9 +778,9 @@ namespace Max.ViewRepresentersForStates.Views
             switch (type)
             {
                 case CustomListItem.CustomListItemType.Yandex:
-                    return 22004;
+                    return (int)TerminalResourceItemIds.Image_WM_Yandex;
                 case CustomListItem.CustomListItemType.Exchange:
-                    return 22005;
+                    return (int)TerminalResourceItemIds.Image_WM_Exchange;
                 default:
                     return 0;
             }
