@@ -386,17 +386,8 @@ namespace CommunicationsWM.Sockets
                 else
                 {
                     receiveDone.Set();
-                    // A replaced socket's end of stream must not close the new connection.
-                    if (client != this.client)
-                        return;
-                    ResetReadPacketInfo();
-
-                    //Сервер закрыл соединение
-                    if (!isDisconnecting)
-                    {
-                        Disconnect();
-                        ProcessReciveSocketException(new Exception("Сервер закрыл соединение"));
-                    }
+                    // The server closed the connection: handled as a failed receive below.
+                    throw new Exception("Сервер закрыл соединение");
                 }
             }
             catch (Exception ex)

@@ -597,7 +597,6 @@ namespace Max.ViewRepresentersForStates.Views.Options
             }
         }
 
-        private bool useAlternativeComm = false;
         public bool UseAlternativeCommConnection
         {
             get
@@ -608,16 +607,14 @@ namespace Max.ViewRepresentersForStates.Views.Options
 
             set
             {
-                // The change check reads the checkbox through the getter, as the cached field may be stale.
+                // The change check reads the checkbox through the getter.
                 if (UseAlternativeCommConnection != value)
                 {
-                    useAlternativeComm = value;
                     ((OwnerDrawListItem_CheckedValue)List.Items[listIdAlternativeComm]).IsChecked = value;
                 }
             }
         }
 
-        private bool useAlternativeCommCE = false;
         public bool UseAlternativeCommConnectionCE
         {
             get
@@ -630,7 +627,6 @@ namespace Max.ViewRepresentersForStates.Views.Options
             {
                 if (UseAlternativeCommConnectionCE != value)
                 {
-                    useAlternativeCommCE = value;
                     ((OwnerDrawListItem_CheckedValue)List.Items[listIdAlternativeCommCE]).IsChecked = value;
                 }
             }
