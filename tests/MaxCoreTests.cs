@@ -28,7 +28,9 @@ namespace Tests
         [Fact]
         public void LogonPacketIsReadBackWithTheTerminalsFields()
         {
-            var sent = new PacketLogon("driver7", "secret", -1, "2.4.1", new DateTime(2024, 3, 5, 10, 20, 30), null, true, false);
+            var tookOrder = new DateTime(2024, 3, 5, 9, 50, 0);
+            var journal = new Dictionary<OrderJournalPart, OrderJournalPartInfoBase> { { OrderJournalPart.TookOrder, new OrderJournalPartInfo(OrderJournalPart.TookOrder, "o:5", tookOrder) } };
+            var sent = new PacketLogon("driver7", "secret", -1, "2.4.1", new DateTime(2024, 3, 5, 10, 20, 30), journal, true, false);
 
             var read = new PacketLogon(sent.GetBytes());
 
@@ -38,6 +40,7 @@ namespace Tests
             Assert.Equal(TaxiGlobalTypes.DriverTerminals.TerminalType.WinMobile, read.TerminalType);
             Assert.True(read.GpsState_IsOn);
             Assert.False(read.GpsState_IsActive);
+            Assert.Equal(tookOrder, ((OrderJournalPartInfo)read.OrderJournalParts[OrderJournalPart.TookOrder]).Timestamp);
         }
 
         [Fact]

@@ -266,13 +266,13 @@ namespace VelsaLix.Java.Packets
                 {
                     sbJournal.Add(Communications.Sockets.Packets.PacketUtils.GetByte((byte) oJP.Value.OrderJournalPart));
                     sbJournal.Add(Communications.Sockets.Packets.PacketUtils.GetStringLV(oJP.Value.IdOrder));
-                    // For non-completed parts the timestamp written is this packet's
-                    // TerminalDateTime, in milliseconds since 1970.
+                    // For non-completed parts the timestamp written is the part's own, in
+                    // milliseconds since 1970.
                     if (oJP.Key != OrderJournalPart.OrderComplited)
                     {
                         sbJournal.Add(
                             Communications.Sockets.Packets.PacketUtils.GetQWord(
-                                Convert.ToInt64((TerminalDateTime - new DateTime(1970, 01, 01)).TotalMilliseconds)));
+                                Convert.ToInt64((((OrderJournalPartInfo) oJP.Value).Timestamp - new DateTime(1970, 01, 01)).TotalMilliseconds)));
                     }
                     else
                     {
