@@ -100,6 +100,22 @@ namespace Tests
         }
 
         [Fact]
+        public void InputFormUnderAPopUpListIsClosedWhenTheServerChangesTheState()
+        {
+            max.LogOn();
+            max.Send("input \"Заправка\" \"num|1|Литры\" -ok=Готово");
+            Assert.True(max.WaitTop<ViewInput>());
+            ViewInput input = Input;
+            max.Send("list \"Район\" -list=8 \"1|Центр\" -left=10 -text=10|Взять");
+            Assert.True(max.WaitTop<ViewCustomizingList>());
+
+            max.Send("state Connected");
+
+            Assert.True(max.WaitTop<ViewConnected>());
+            Assert.True(max.WaitFor(() => input.IsDisposed));
+        }
+
+        [Fact]
         public void NumberFieldRefusesTextAndSendsNothing()
         {
             max.LogOn();

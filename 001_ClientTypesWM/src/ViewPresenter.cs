@@ -143,14 +143,20 @@ namespace ClientTypesWM
         /// </summary>
         public virtual void Dispose()
         {
-            // Only the most recent view is closed and unsubscribed here; any other views still in
-            // the list are just dropped from tracking, not closed.
+            // The most recent view is closed and unsubscribed first, then every other view still
+            // in the list.
             if ( lastShownClientView != null )
             {
                 IClientView view = lastShownClientView;
                 CloseView( view );
                 view.OnShowView -= clientView_OnShowView;
                 lastShownClientView = null;
+            }
+
+            foreach ( IClientView view in lastShownClientViews.ToArray() )
+            {
+                CloseView( view );
+                view.OnShowView -= clientView_OnShowView;
             }
 
             lastShownClientViews.Clear();
