@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using Communications.Sockets.Packets;
 using GlobalTypes;
@@ -41,6 +42,19 @@ namespace Tests
             string path = PlatformUtils.GetAppPath();
             Assert.True(Path.IsPathRooted(path));
             Assert.True(File.Exists(Path.Combine(path, "GlobalTypes.dll")));
+        }
+
+        [Fact]
+        public void TerminalTimeKeepsPaceAcrossCallsMoreThanFiveMinutesApart()
+        {
+            // The previous reading as if taken ten minutes ago, with the local clock left alone.
+            DateTime before = TerminalTimeUtils.GetCurrentTime();
+            Action<string, object> set = (name, value) => typeof(TerminalTimeUtils).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
+            set("lastCurrentTime", DateTime.MinValue);
+            set("lastCurrentTicks", Environment.TickCount - 600000);
+            set("lastCurrentTime", DateTime.Now.AddMinutes(-10));
+
+            Assert.InRange((TerminalTimeUtils.GetCurrentTime() - before).TotalSeconds, 0, 60);
         }
 
         class TestPacket : Packet

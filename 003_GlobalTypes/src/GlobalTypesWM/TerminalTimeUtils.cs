@@ -39,6 +39,7 @@ namespace GlobalTypesWM
         private static DateTime lastCurrentTimeValue = DateTime.MinValue;
 
         private static DateTime lastCurrentTime = DateTime.MinValue;
+        private static int lastCurrentTicks;
         /// <summary>
         /// Обнуление переменных, задающих время и дельту времени
         /// </summary>
@@ -70,26 +71,32 @@ namespace GlobalTypesWM
         public static DateTime GetCurrentTime()
         {
             DateTime now1 = DateTime.Now;
+            int ticks = Environment.TickCount;
+            // Time that really passed since the previous call: the tick count is not moved by a
+            // change of the local clock.
+            TimeSpan elapsed = TimeSpan.FromMilliseconds(unchecked(ticks - lastCurrentTicks));
             bool tstampIsValid = false;
             // A local clock change of more than 5 minutes (300000 ms) between calls is folded into
-            // baseTimeDelta, so the result continues from the previous reading. Calls merely
-            // spaced over 5 minutes apart are treated the same. Example: previous call 10:00, now
-            // 10:20 adds -20 min.
+            // baseTimeDelta, so the result continues from the previous reading plus the time that
+            // passed. Example: previous call 10:00 one minute ago, clock now reads 10:21, adds
+            // -20 min.
             if (lastCurrentTime > DateTime.MinValue)
             {
-                TimeSpan sysTime = now1 - lastCurrentTime;
+                TimeSpan sysTime = now1 - lastCurrentTime - elapsed;
                 if (Math.Abs(sysTime.TotalMilliseconds) > 300000)
                 {
                     tstampIsValid = true;
-                    baseTimeDelta += (lastCurrentTime - now1);
+                    baseTimeDelta += (lastCurrentTime + elapsed - now1);
                 }
             }
             lastCurrentTime = now1;
+            lastCurrentTicks = ticks;
             DateTime now = now1 + TimeOffset;
-            // If the adjusted time moved over 5 minutes while the local clock did not jump, the
-            // offset changed since the last call and is reverted to the previous one.
+            // If the adjusted time moved over 5 minutes more than the time that passed while the
+            // local clock did not jump, the offset changed since the last call and is reverted to
+            // the previous one.
             if (lastTime > DateTime.MinValue)
-                if ((Math.Abs((now - lastTime).TotalMilliseconds) > 300000) && (!tstampIsValid))
+                if ((Math.Abs((now - lastTime - elapsed).TotalMilliseconds) > 300000) && (!tstampIsValid))
                 {
                     TimeOffset = lastDelta;
                     now = now1 + TimeOffset;
