@@ -224,6 +224,27 @@ namespace Tests
         }
 
         /// <summary>
+        /// A state line for the stand-in server, waited for until the program has shown the state:
+        /// a packet that comes while it shows one (ShowView pumps events) is taken in the middle of
+        /// the change.
+        /// </summary>
+        public void SendState(string line)
+        {
+            int changes = 0;
+            OnChangedStateDelegate changed = (oldState, info) => changes++;
+            Controller.OnChangeState += changed;
+            try
+            {
+                Send(line);
+                Assert.True(WaitFor(() => changes > 0, 30, false), "No state change: " + line);
+            }
+            finally
+            {
+                Controller.OnChangeState -= changed;
+            }
+        }
+
+        /// <summary>
         /// Only log lines after this call count for WaitLog.
         /// </summary>
         public void MarkLog()

@@ -51,7 +51,7 @@ namespace Tests
             Assert.True(max.WaitTop<ViewCustomizingMessage>());
             Assert.True(Tap("Да", () => max.WaitLog("cSelectedCommandCode (15 bytes) [255]=0 [0]=6", 1)));
             Assert.True(max.WaitLog("cSelectedCommandCode (15 bytes) [255]=0 [0]=6"));
-            max.Send("state Connected");
+            max.SendState("state Connected");
         }
 
         [Fact]
@@ -62,7 +62,7 @@ namespace Tests
             Assert.True(max.WaitTop<ViewIndicators>());
             Assert.True(Tap("Закрыть", () => !(max.Top is ViewIndicators)));
             max.Send("info \"Смена 3\" -state=22");
-            max.Send("state Connected");
+            max.SendState("state Connected");
             Assert.True(max.WaitTop<ViewConnected>(30));
         }
 
@@ -70,7 +70,7 @@ namespace Tests
         public void PopUpListOfAMissingTableIsAskedForKeptAndChosen()
         {
             max.LogOn();
-            max.Send("state Connected");
+            max.SendState("state Connected");
             Assert.True(max.WaitTop<ViewConnected>(30));
             max.Send("table 41 5 \"Районы\" \"1|Центр\" \"2|Север\" -nosend");
             max.MarkLog();
@@ -87,7 +87,7 @@ namespace Tests
         public void InputValuesAreSentOnceRequiredFieldsAreFilled()
         {
             max.LogOn();
-            max.Send("state Connected");
+            max.SendState("state Connected");
             Assert.True(max.WaitTop<ViewConnected>(30));
             max.Send("input \"Заправка\" \"num|1|Литры\" \"str|2|Заметка*|50|\" -ok=Готово");
             Assert.True(max.WaitTop<ViewInput>());
@@ -119,7 +119,7 @@ namespace Tests
         public void NumberFieldRefusesTextAndSendsNothing()
         {
             max.LogOn();
-            max.Send("state Connected");
+            max.SendState("state Connected");
             Assert.True(max.WaitTop<ViewConnected>(30));
             max.Send("input \"Заправка\" \"num|1|Литры\" -ok=Готово");
             Assert.True(max.WaitTop<ViewInput>());
