@@ -50,6 +50,7 @@ namespace Tests
             // The previous reading as if taken ten minutes ago, with the local clock left alone.
             DateTime before = TerminalTimeUtils.GetCurrentTime();
             Action<string, object> set = (name, value) => typeof(TerminalTimeUtils).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
+            // Cleared first, so a call from the running program in between sees no previous reading.
             set("lastCurrentTime", DateTime.MinValue);
             set("lastCurrentTicks", Environment.TickCount - 600000);
             set("lastCurrentTime", DateTime.Now.AddMinutes(-10));
